@@ -1,0 +1,38 @@
+using System;
+using System.Diagnostics;
+
+namespace BuzonTributarioCore.EntityObjects
+{
+    /// <summary>
+    /// Result of one compliance check; the debugger shows its name and whether it passed.
+    /// </summary>
+    [DebuggerDisplay("{Nombre} - {Ok}")]
+    public class CLS_Indicador_Info
+    {
+        #region FieldNames (Class)
+
+        public class FieldNames
+        {
+            public const string Id = "NUM_DOC";
+            public const string Clave = "Clave";
+            public const string Seccion = "Seccion";
+            public const string Nombre = "Nombre";
+            public const string UltimaVerificacion = "UltimaVerificacion";
+            public const string Ok = "Ok";
+            public const string Observacion = "Observacion";
+        }
+
+        #endregion
+
+        public int Id { get; set; }
+        public string Clave { get; set; }
+        public string Seccion { get; set; }
+        public string Nombre { get; set; }
+        /// <summary>
+        /// Ok and Observacion reflect the most recent check only.
+        /// </summary>
+        public DateTime UltimaVerificacion { get; set; }
+        public bool Ok { get; set; }
+        public string Observacion { get; set; }
+    }
+}
