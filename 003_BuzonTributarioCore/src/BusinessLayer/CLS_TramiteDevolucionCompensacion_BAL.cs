@@ -9,7 +9,7 @@ using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects.InternalBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 using LORVAVEX.EVRERA.BusinessLayer;
-using LORVAVEX.EVRERA.GLOBAL;
+using static LORVAVEX.EVRERA.GLOBAL;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -32,9 +32,9 @@ namespace BuzonTributarioCore.DataLayer
         /// </summary>
         public CLS_Comunicado_DAL()
         {
-            if (!string.IsNullOrEmpty(EVRERA.GLOBAL.CONFIG.SystemConnectionString))
+            if (!string.IsNullOrEmpty(LORVAVEX.EVRERA.GLOBAL.CONFIG.SystemConnectionString))
             {
-                ConnectionString = EVRERA.GLOBAL.CONFIG.SystemConnectionString;
+                ConnectionString = LORVAVEX.EVRERA.GLOBAL.CONFIG.SystemConnectionString;
                 maestraDal = new CLS_MAESTRA { ConnectionString = ConnectionString };
                 headerTableName = maestraDal.GetHeaderTableName(BookName);
                 detailTableName = maestraDal.GetDetailTableName(BookName);

@@ -1,7 +1,7 @@
 using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 using LORVAVEX.EVRERA.DataAccess;
-using LORVAVEX.EVRERA.GLOBAL;
+using static LORVAVEX.EVRERA.GLOBAL;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -337,12 +337,7 @@ namespace BuzonTributarioCore.DataLayer
 
                     if (row["FechaAltaDomicilio"] != DBNull.Value)
                     {
-                        string dtrow = row["FechaAltaDomicilio"].ToString();
-                        // Unlike the other date columns, this one is read as text and must match
-                        // exactly MM/dd/yyyy hh:mm:ss under the invariant culture. Any other shape
-                        // throws FormatException, which the catch below wraps with the method
-                        // name.
-                        info.FechaAltaDomicilio =  DateTime.ParseExact(dtrow, "MM/dd/yyyy hh:mm:ss", CultureInfo.InvariantCulture);
+                        info.FechaAltaDomicilio = Convert.ToDateTime(row["FechaAltaDomicilio"]);
                     }
                         
 

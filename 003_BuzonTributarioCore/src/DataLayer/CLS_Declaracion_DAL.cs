@@ -7,7 +7,7 @@ namespace BuzonTributarioCore.DataLayer {
     using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer;
     using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
     using LORVAVEX.EVRERA.DataAccess;
-    using LORVAVEX.EVRERA.GLOBAL;
+    using static LORVAVEX.EVRERA.GLOBAL;
 
     /// <summary>
     /// Data access for the "BTDeclaraciones" book. All reads and writes go through the header table

@@ -6,7 +6,7 @@ using BuzonTributarioCore.EntityObjects;
 using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 using LORVAVEX.EVRERA.DataAccess;
-using LORVAVEX.EVRERA.GLOBAL;
+using static LORVAVEX.EVRERA.GLOBAL;
 // ReSharper disable PossibleInvalidOperationException
 // ReSharper disable AssignNullToNotNullAttribute
 

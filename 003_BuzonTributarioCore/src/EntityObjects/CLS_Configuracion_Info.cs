@@ -31,6 +31,8 @@ namespace BuzonTributarioCore.EntityObjects
         public enum TimePeriod
         {
             PrimeraVez,
+            // Sin renovación: basta con haberse validado una vez.
+            NoUpdate = PrimeraVez,
             UnMes,
             DosMeses,
             TresMeses,

@@ -21,6 +21,11 @@ namespace BuzonTributarioCore.EntityObjects
 
         #endregion
 
+        // Nombres de columna que usan los scripts del DAL.
+        public const string CampoDeContacto = FieldNames.Contact;
+        public const string CampoDeTipoContacto = FieldNames.TypeContact;
+        public const string CampoUltimaActualizacion = FieldNames.UpdateDate;
+
         public int IdProject { get; set; }
         public string Project { get; set; }
         public string Rfc { get; set; }
