@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using BuzonTributarioCore.DataLayer;
+using BuzonTributarioCore.EntityObjects;
+using LORVAVEX.EVRERA.DataAccess;
+using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
+using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects;
+using Xunit;
+
+namespace BuzonTributario.Tests
+{
+    public class DataLayerTests : IDisposable
+    {
+        private readonly TestDatabase db = new TestDatabase();
+
+        public void Dispose() => db.Dispose();
+
+        /// <summary>A book whose template has one header field per FieldNames constant of the entity.</summary>
+        private class Setup : CLS_AssemblyStructure
+        {
+            private readonly List<CLS_BookStructure> books = new List<CLS_BookStructure>();
+
+            public Setup Book(string name, Type info)
+            {
+                var fields = new CLS_Template_Field_Collection();
+                foreach (FieldInfo f in info.GetNestedType("FieldNames").GetFields().Where(f => f.Name != "Id"))
+                {
+                    Type t = Nullable.GetUnderlyingType(info.GetProperty(f.Name).PropertyType) ?? info.GetProperty(f.Name).PropertyType;
+                    fields.Add(new CLS_Template_Fields { SectionType = 'E', FieldName = (string)f.GetValue(null), Length = 4000,
+                        FieldType = t == typeof(DateTime) ? "FECHA" : t == typeof(string) ? "TEXTO" : "NUMERO" });
+                }
+                books.Add(new CLS_BookStructure("Pruebas", new CLS_BookInfo { Name = name }, "Book", new CLS_Template { Version = "1", Fields = fields }));
+                return this;
+            }
+
+            public override string GetAssemblyName() => "Pruebas";
+            public override string GetAssemblyDescription() => "";
+            public override System.Drawing.Image GetAssemblyIcon() => null;
+            public override string GetAssemblyUrl() => "";
+            public override List<CLS_BookStructure> GetDefaultBookStruct() => books;
+        }
+
+        [Fact]
+        public void Comunicado_IsInsertedReadFoundUpdatedAndSoftDeleted()
+        {
+            new Setup().Book(CLS_Comunicado_DAL.BookName, typeof(CLS_Comunicado_Info)).ExecuteAssemblyBookStructure();
+            var dal = new CLS_Comunicado_DAL();
+            Assert.Equal(0, dal.GetLastId());
+
+            var info = new CLS_Comunicado_Info { FechaRecuperacion = new DateTime(2024, 3, 5, 10, 30, 0), FolioSAT = "F-1", Encabezado = "Aviso", Contenido = "Texto",
+                Prioridad = CLS_Comunicado_Info.Priority.Alta, RFCEmpresa = "AAA010101AAA" };
+            info.Id = dal.Insert(info);
+            int other = dal.Insert(new CLS_Comunicado_Info { FechaRecuperacion = new DateTime(2024, 4, 1), FolioSAT = "F-2", Leido = true });
+
+            CLS_Comunicado_Info read = dal.GetEntityObject(info.Id);
+            Assert.Equal(("F-1", "Aviso", CLS_Comunicado_Info.Priority.Alta, new DateTime(2024, 3, 5, 10, 30, 0)), (read.FolioSAT, read.Encabezado, read.Prioridad, read.FechaRecuperacion));
+            Assert.Equal(new[] { info.Id }, dal.GetEntityObjectsByDateRange(new DateTime(2024, 3, 5), new DateTime(2024, 3, 5, 23, 59, 59)).Select(c => c.Id));
+            Assert.Equal(new[] { info.Id }, dal.GetPriorityEntityObjects().Select(c => c.Id));
+            Assert.True(dal.Exists("F-1"));
+
+            read.Leido = true;
+            dal.Update(read);
+            Assert.Null(dal.GetPriorityEntityObjects());
+            Assert.Equal(other, dal.GetLastId());
+
+            Assert.Equal(1, dal.DeleteLogic(info.Id));
+            Assert.Equal(0, dal.DeleteLogic(info.Id));
+            Assert.Null(dal.GetEntityObject(info.Id));
+            Assert.Equal(new[] { other }, dal.GetEntityObjects().Select(c => c.Id));
+            Assert.Equal(other + 1, dal.Insert(new CLS_Comunicado_Info { FechaRecuperacion = DateTime.Now }));
+        }
+
+        [Fact]
+        public void Notificacion_TSqlQueriesReturnTheRightRows()
+        {
+            new Setup().Book(CLS_Notificacion_DAL.BookName, typeof(CLS_Notificacion_Info)).ExecuteAssemblyBookStructure();
+            var dal = new CLS_Notificacion_DAL();
+            int late = dal.Insert(new CLS_Notificacion_Info { FechaRecuperacion = new DateTime(2024, 12, 1), FolioAdministrativo = "A'1", Prioridad = CLS_Notificacion_Info.Priority.Alta });
+            int early = dal.Insert(new CLS_Notificacion_Info { FechaRecuperacion = new DateTime(2024, 2, 1), FolioAdministrativo = "B2", Prioridad = CLS_Notificacion_Info.Priority.Baja });
+
+            Assert.Equal(late, dal.GetEntityObjectByFolioAdministrativo("A'1").Id);               // TOP 1
+            Assert.True(dal.Exists("B2"));
+            Assert.Equal(new[] { early, late }, dal.GetEntityObjects().Select(n => n.Id));        // ORDER BY CONVERT(datetime, x, 103)
+            Assert.Equal((1, 0, 1), dal.GetCountNotifications());                                // SUM(IIF(...))
+            Assert.Equal(1, dal.SetNotificationPriority(early, CLS_Notificacion_Info.Priority.Media));  // SELECT @@RowCount
+            Assert.Equal((1, 1, 0), dal.GetCountNotifications());
+            Assert.Equal(early, dal.GetLastId());
+        }
+
+        [Fact]
+        public void Attachment_IsSavedReadBackAndItsNameCopiedToTheRow()
+        {
+            new Setup().Book(CLS_Notificacion_DAL.BookName, typeof(CLS_Notificacion_Info)).ExecuteAssemblyBookStructure();
+            var dal = new CLS_Notificacion_DAL();
+            int id = dal.Insert(new CLS_Notificacion_Info { FechaRecuperacion = DateTime.Today, FolioAdministrativo = "N-1" });
+            CLS_BookInfo book = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer.CLS_Book().GetBook(CLS_Notificacion_DAL.BookName);
+            var attachments = new CLS_FileFieldAttachmentBAL();
+            attachments.Save(new CLS_FileFieldAttachInfo { BookId = book.Id, SectionType = "E", RowId = id, FieldName = "ActoAdministrativoFile", FileName = "acto.pdf", FileData = new byte[] { 1, 2, 3 } });
+
+            Assert.Equal(new byte[] { 1, 2, 3 }, attachments.GetFileData(book.Id, "E", id, "ActoAdministrativoFile"));
+            Assert.Null(attachments.GetFileName(book.Id, "E", id, "AcuseNotificacionFile"));
+            dal.FixAttachments();                                                                 // UPDATE … FROM … INNER JOIN dbFilesUploaded
+            Assert.Equal("acto.pdf", dal.GetEntityObject(id).ActoAdministrativoFile);
+        }
+
+        [Fact]
+        public void TSql_TopIsNullConvertAndRowCountRunOnTheStandIn()
+        {
+            SqlHelper.ExecuteNonQuery("CREATE TABLE t (NUM_DOC INTEGER, Fecha NVARCHAR(20), Nombre NVARCHAR(50) COLLATE NOCASE)", db.System);
+            SqlHelper.ExecuteNonQuery("INSERT INTO t VALUES (1, '02/01/2024', 'b'), (2, '15/12/2023', 'a'), (3, '01/02/2024', NULL)", db.System);
+
+            DataTable top = SqlHelper.ExecuteDatatable("SELECT TOP 2 NUM_DOC, ISNULL(Nombre, N'sin') AS Nombre FROM dbo.t ORDER BY CONVERT(datetime, Fecha, 103) DESC", db.System);
+            Assert.Equal(new object[] { 3L, "sin", 1L, "b" }, top.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray));
+            Assert.Equal(2L, SqlHelper.ExecuteScalar("UPDATE t SET NUM_DOC = (NUM_DOC * -1) WHERE Nombre IS NOT NULL; SELECT @@RowCount", db.System));
+            Assert.Equal("2024-01-02", SqlHelper.ExecuteScalar("SELECT TOP 1 CAST(CONVERT(datetime, Fecha, 103) AS DATE) FROM t WHERE Nombre = 'B'", db.System));
+        }
+    }
+}
