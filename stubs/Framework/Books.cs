@@ -31,7 +31,7 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer
     /// <summary>Physical table names of a book: header "EB&lt;id&gt;E" and detail "EB&lt;id&gt;D" (the digits are the block code).</summary>
     public class CLS_MAESTRA
     {
-        public string ConnectionString { get; set; }
+        public string ConnectionString { get; set; } = GLOBAL.CONFIG?.SystemConnectionString;
 
         public string GetHeaderTableName(string bookName) => BookStore.Find(ConnectionString, bookName)?["HeaderTable"].ToString() ?? "";
 
