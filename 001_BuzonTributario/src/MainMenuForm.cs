@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using NASA.CONSOFT.WinForms;
+using LORVAVEX.MINETRA.WinForms;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
 using DevExpress.Utils;

@@ -7,7 +7,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 using BuzonTributario.Classes;
-using NASA.PROCNASA;
+using LORVAVEX.EVRERA;
 
 #endregion
 
@@ -24,7 +24,7 @@ namespace BuzonTributario
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             LoadMainConfiguration();
-            Application.Run(new MainForm());
+            Application.Run(new MainMenuForm());
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace BuzonTributario
                 // connection string is kept as is.
                 if (GLOBAL.CONFIG == null || string.IsNullOrEmpty(GLOBAL.CONFIG.SystemConnectionString))
                 {
-                    GLOBAL.CONFIG = new NASA.PROCNASA.BusinessLayer.CLS_Config99("Nasa", Environment.CurrentDirectory);
+                    GLOBAL.CONFIG = new LORVAVEX.EVRERA.BusinessLayer.CLS_Config99("Nasa", Environment.CurrentDirectory);
                     GLOBAL.CONFIG.Read();
                     GLOBAL.CONFIG.CONN_STRING_SIST = GLOBAL.CONFIG.EstuderConnectionString;
                     GLOBAL.CONFIG.CONN_STRING_PASS = GLOBAL.CONFIG.PassConnectionString;
@@ -54,15 +54,15 @@ namespace BuzonTributario
                 }
                 // On a failed connection the program exits with code 0, like every other failure
                 // path here.
-                if (NASA.PROCNASA.DataAccess.SqlHelper.VerifyDatabaseConnection(GLOBAL.CONFIG.SystemConnectionString))
+                if (LORVAVEX.EVRERA.DataAccess.SqlHelper.VerifyDatabaseConnection(GLOBAL.CONFIG.SystemConnectionString))
                 {
                     // Cargando configuración del menú
                     if (lstParametros.Count > 2)
                     {
                         // Index 0 is the executable path, so index 1 is the login and index 2 the
                         // password.
-                        if (NASA.PROCNASA.Classes.CLS_USUARIO.ExistUsuario_(lstParametros[1], lstParametros[2]))
-                            GLOBAL.gUsuario = NASA.PROCNASA.Classes.CLS_USUARIO.GetUsuaurioByLogin_(lstParametros[1]);
+                        if (LORVAVEX.EVRERA.Classes.CLS_USUARIO.ExistUsuario_(lstParametros[1], lstParametros[2]))
+                            GLOBAL.gUsuario = LORVAVEX.EVRERA.Classes.CLS_USUARIO.GetUsuaurioByLogin_(lstParametros[1]);
                         else
                         {
                             MessageBox.Show("El usuario especificado no existe, favor de verificar los datos.");

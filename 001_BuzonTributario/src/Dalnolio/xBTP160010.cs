@@ -1,8 +1,8 @@
 using BuzonTributarioCore.BusinessLayer;
 using DevExpress.XtraBars;
 using DevExpress.XtraGrid.Columns;
-using NASA.PROCNASA.BackgroundTask;
-using NASA.PROCNASA.Controls;
+using LORVAVEX.EVRERA.BackgroundTask;
+using LORVAVEX.EVRERA.Controls;
 using System;
 using System.Data;
 using System.Threading;
@@ -10,7 +10,7 @@ using System.Windows.Forms;
 
 namespace BuzonTributario.Dalnolio
 {
-    public partial class xBTP160010 : NASA.CONSOFT.WinForms.eBookGeneralRibbonForm
+    public partial class xBTP160010 : LORVAVEX.MINETRA.WinForms.eBookGeneralRibbonForm
     {
         #region [Propiedades]
         /// <summary>

@@ -1,14 +1,14 @@
 using BuzonTributarioCore.BusinessLayer;
 using BuzonTributarioCore.BusinessLayer.Funciones;
 using BuzonTributarioCore.EntityObjects;
-using NASA.CONSOFT.CoreFoundation.eBOOK.BusinessLayer;
-using NASA.CONSOFT.CoreFoundation.eBOOK.DataLayer;
-using NASA.CONSOFT.CoreFoundation.eBook.BusinessLayer;
-using NASA.CONSOFT.CoreFoundation.eBook.BusinessLayer.DefaultBooks;
-using NASA.CONSOFT.CoreFoundation.eBook.EntityObjects;
-using NASA.CONSOFT.CoreFoundation.eBook.EntityObjects.DefaultBooks;
-using NASA.PROCNASA.BusinessLayer;
-using NASA.PROCNASA.DataAccess;
+using LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer;
+using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
+using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
+using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.DefaultBooks;
+using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects;
+using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects.DefaultBooks;
+using LORVAVEX.EVRERA.BusinessLayer;
+using LORVAVEX.EVRERA.DataAccess;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -55,9 +55,9 @@ namespace BuzonTributarioCore.DataLayer
             // Without a system connection string, nothing is loaded. ConfigurationIVAInfo stays
             // null, and any method that reads it throws NullReferenceException, which is wrapped
             // by its catch.
-            if(!string.IsNullOrEmpty(NASA.PROCNASA.GLOBAL.CONFIG.SystemConnectionString))
+            if(!string.IsNullOrEmpty(LORVAVEX.EVRERA.GLOBAL.CONFIG.SystemConnectionString))
             {
-                this.ConnectionString = NASA.PROCNASA.GLOBAL.CONFIG.SystemConnectionString;
+                this.ConnectionString = LORVAVEX.EVRERA.GLOBAL.CONFIG.SystemConnectionString;
                 this.ConfigurationIVAInfo = CLS_ConfigurationIVA_Info.LoadConfig();
 
                 if (ConfigurationIVAInfo != null)
