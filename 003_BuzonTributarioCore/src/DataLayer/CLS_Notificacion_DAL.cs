@@ -142,6 +142,9 @@ namespace BuzonTributarioCore.DataLayer
                     if (row[nameof(CLS_Notificacion_Info.AcuseNotificacionFile)] != DBNull.Value)
                         notificacionInfo.AcuseNotificacionFile = row[nameof(CLS_Notificacion_Info.AcuseNotificacionFile)].ToString();
 
+                    if (row[nameof(CLS_Notificacion_Info.Valido)] != DBNull.Value)
+                        notificacionInfo.Valido = (CLS_Notificacion_Info.ValidStatus)Convert.ToInt32(row[nameof(CLS_Notificacion_Info.Valido)]);
+
                     return notificacionInfo;
                 }
                 throw new ArgumentNullException("El Valor del registro especificado está vació.");
@@ -330,6 +333,7 @@ namespace BuzonTributarioCore.DataLayer
                         new CLS_FieldValues("Prioridad", ((int)notificacionInfo.Prioridad).ToString(), ModEnums.FieldType.Numeric),
                         new CLS_FieldValues("RFCEmpresa", notificacionInfo.RFCEmpresa, ModEnums.FieldType.text),
                         new CLS_FieldValues("Leido", notificacionInfo.Leido ? "1" : "0", ModEnums.FieldType.Numeric),
+                        new CLS_FieldValues("Valido", ((int)notificacionInfo.Valido).ToString(), ModEnums.FieldType.Numeric),
                         new CLS_FieldValues("AvisoNotificacionFile", notificacionInfo.AvisoNotificacionFile, ModEnums.FieldType.text),
                         new CLS_FieldValues("ActoAdministrativoFile", notificacionInfo.ActoAdministrativoFile, ModEnums.FieldType.text),
                         new CLS_FieldValues("AcuseNotificacionFile", notificacionInfo.AcuseNotificacionFile, ModEnums.FieldType.text),
