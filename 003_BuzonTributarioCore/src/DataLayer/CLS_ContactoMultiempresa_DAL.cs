@@ -14,19 +14,25 @@ namespace BuzonTributarioCore.DataLayer
     public class CLS_ContactoMultiempresa_DAL
     {
         CLS_MAESTRA maestraDal;
-        public const string BookName = "BTContactosMultiempresa";
-        private readonly string headerTableName;
+        public readonly string BookName;
+        protected readonly string headerTableName;
         private readonly string detailTableName;
         public string ConnectionString { get; set; }
-        /// <summary>
-        /// The table names are only resolved when a system connection string is set. Otherwise they
-        /// stay null, and most methods then throw a "book not found" error.
-        /// </summary>
-        public CLS_ContactoMultiempresa_DAL()
+        public CLS_ContactoMultiempresa_DAL() : this(LORVAVEX.EVRERA.GLOBAL.CONFIG.SystemConnectionString, "BTContactosMultiempresa")
         {
-            if (!string.IsNullOrEmpty(LORVAVEX.EVRERA.GLOBAL.CONFIG.SystemConnectionString))
+        }
+        /// <summary>
+        /// The table names are only resolved when a connection string is given. Otherwise they
+        /// stay null, and most methods then throw a "book not found" error. The book name comes
+        /// from the caller, so the single-company contacts (CLS_Contacto_DAL) run this same code
+        /// on their own book.
+        /// </summary>
+        protected CLS_ContactoMultiempresa_DAL(string connectionString, string bookName)
+        {
+            BookName = bookName;
+            if (!string.IsNullOrEmpty(connectionString))
             {
-                ConnectionString = LORVAVEX.EVRERA.GLOBAL.CONFIG.SystemConnectionString;
+                ConnectionString = connectionString;
                 maestraDal = new CLS_MAESTRA() { ConnectionString = ConnectionString };
                 headerTableName = maestraDal.GetHeaderTableName(BookName);
                 detailTableName = maestraDal.GetDetailTableName(BookName);
@@ -81,6 +87,9 @@ namespace BuzonTributarioCore.DataLayer
                         Contact.UserValidate = row["UserValidate"].ToString();
                     if (row["ValidationDate"] != DBNull.Value)
                         Contact.ValidationDate = Convert.ToDateTime(row["ValidationDate"]);
+                    // A book without the company columns (the single-company contacts) ends here.
+                    if (!row.Table.Columns.Contains("IdProject"))
+                        return Contact;
                     if (row["IdProject"] != DBNull.Value)
                         Contact.IdProject = Convert.ToInt32(row["IdProject"]);
                     if (row["Project"] != DBNull.Value)
@@ -164,7 +173,7 @@ namespace BuzonTributarioCore.DataLayer
         /// Fills the Valid, UserValidate and ValidationDate fields of the report row from the
         /// e-mail and phone contacts. It does not save anything.
         /// </summary>
-        void CheckForValidateContact(CLS_ContactoReport_Info ContactoReport, CLS_ContactoMultiempresa_Info ContactoEmail, CLS_ContactoMultiempresa_Info ContactoPhone, CLS_Configuracion_Info.TimePeriod UpdatePeriod)
+        protected void CheckForValidateContact(CLS_ContactoReport_Info ContactoReport, CLS_ContactoMultiempresa_Info ContactoEmail, CLS_ContactoMultiempresa_Info ContactoPhone, CLS_Configuracion_Info.TimePeriod UpdatePeriod)
         {
             try
             {
@@ -339,7 +348,7 @@ namespace BuzonTributarioCore.DataLayer
                 throw new Exception(String.Format("DeleteLogic: {0}", ex.Message));
             }
         }
-        public int DeleteOldContacts(List<CLS_ContactoMultiempresa_Info> Contacts)
+        public int DeleteOldContacts(List<CLS_Contacto_Info> Contacts)
         {
             try
             {
@@ -445,10 +454,10 @@ namespace BuzonTributarioCore.DataLayer
             }
         }
         /// <summary>
-        /// Static, so it looks up the table name with its own CLS_MAESTRA. It returns an empty
-        /// string when the book's table is not found.
+        /// Looks up the table name with its own CLS_MAESTRA on the system connection. It returns an
+        /// empty string when the book's table is not found.
         /// </summary>
-        public static string GetContactsOnSystemScript()
+        public string GetContactsOnSystemScript()
         {
             try
             {
