@@ -1,0 +1,120 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using BuzonTributarioCore.EntityObjects;
+using LORVAVEX.EVRERA.DataAccess;
+using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer;
+using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
+using static LORVAVEX.EVRERA.GLOBAL;
+using Fields = BuzonTributarioCore.EntityObjects.CLS_ActividadEconomica_Info.FieldNames;
+
+namespace BuzonTributarioCore.DataLayer
+{
+    /// <summary>
+    /// Data access for the BTActividadesEconomicas book. Deleted rows keep a negated NUM_DOC and are never read.
+    /// </summary>
+    public class CLS_ActividadEconomica_DAL
+    {
+        public const string BookName = "BTActividadesEconomicas";
+        private readonly string headerTableName;
+        public string ConnectionString { get; set; }
+
+        public CLS_ActividadEconomica_DAL() : this(CONFIG.SystemConnectionString)
+        {
+        }
+
+        public CLS_ActividadEconomica_DAL(string connectionString)
+        {
+            if (!string.IsNullOrEmpty(connectionString))
+            {
+                ConnectionString = connectionString;
+                headerTableName = new CLS_MAESTRA { ConnectionString = connectionString }.GetHeaderTableName(BookName);
+            }
+        }
+
+        public int Insert(CLS_ActividadEconomica_Info info)
+        {
+            try
+            {
+                if (info == null) throw new Exception("No se recibió parámetro para agregar.");
+                return Functions.InsertinBook(BookName, GetFieldValues(info), null, ConnectionString);
+            }
+            catch (Exception ex)
+            {
+                throw new Exception("Insert: " + ex.Message);
+            }
+        }
+
+        public int Update(CLS_ActividadEconomica_Info info)
+        {
+            try
+            {
+                if (info == null) throw new Exception("No se recibió parámetro para actualizar.");
+                return Functions.UpdateinBook(BookName, GetFieldValues(info), null, info.Id, ConnectionString);
+            }
+            catch (Exception ex)
+            {
+                throw new Exception("Update: " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// The first live row with that Actividad and FechaAlta, or null.
+        /// </summary>
+        public CLS_ActividadEconomica_Info GetEntityObjectByEconomicActivityAndEntryDate(string actividad, DateTime fechaAlta)
+        {
+            try
+            {
+                var parameters = new Hashtable { { "@actividad", actividad ?? string.Empty }, { "@fechaAlta", fechaAlta } };
+                return Select($"{Fields.Actividad} = @actividad AND {Fields.FechaAlta} = @fechaAlta", parameters)?[0];
+            }
+            catch (Exception ex)
+            {
+                throw new Exception("GetEntityObjectByEconomicActivityAndEntryDate: " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Every live row by FechaAlta; null when there is none.
+        /// </summary>
+        public List<CLS_ActividadEconomica_Info> GetEntityObjects()
+        {
+            try
+            {
+                return Select("1 = 1", null);
+            }
+            catch (Exception ex)
+            {
+                throw new Exception("GetEntityObjects: " + ex.Message);
+            }
+        }
+
+        private List<CLS_ActividadEconomica_Info> Select(string condition, Hashtable parameters)
+        {
+            if (string.IsNullOrEmpty(headerTableName)) throw new Exception($"No se encontró el book [{BookName}]");
+            DataTable dt = SqlHelper.ExecuteDatatable($"SELECT * FROM {headerTableName} WHERE NUM_DOC > 0 AND {condition} ORDER BY {Fields.FechaAlta}, NUM_DOC;", parameters, ConnectionString, 0);
+            if (dt == null || dt.Rows.Count == 0) return null;
+            var list = new List<CLS_ActividadEconomica_Info>();
+            foreach (DataRow row in dt.Rows) list.Add(GetEntityObject(row));
+            return list;
+        }
+
+        private static CLS_ActividadEconomica_Info GetEntityObject(DataRow row) => new CLS_ActividadEconomica_Info
+        {
+            Id = Convert.ToInt32(row[Fields.Id]),
+            Actividad = row[Fields.Actividad] == DBNull.Value ? null : row[Fields.Actividad].ToString(),
+            FechaAlta = row[Fields.FechaAlta] == DBNull.Value ? DateTime.MinValue : Convert.ToDateTime(row[Fields.FechaAlta]),
+            FechaBaja = row[Fields.FechaBaja] == DBNull.Value ? DateTime.MinValue : Convert.ToDateTime(row[Fields.FechaBaja]),
+            Porcentaje = row[Fields.Porcentaje] == DBNull.Value ? 0 : Convert.ToInt32(row[Fields.Porcentaje])
+        };
+
+        private static List<CLS_FieldValues> GetFieldValues(CLS_ActividadEconomica_Info info) => new List<CLS_FieldValues>
+        {
+            new CLS_FieldValues(Fields.Actividad, info.Actividad, ModEnums.FieldType.String),
+            new CLS_FieldValues(Fields.FechaAlta, info.FechaAlta.ToString(), ModEnums.FieldType.DateTime),
+            new CLS_FieldValues(Fields.FechaBaja, info.FechaBaja == DateTime.MinValue ? "" : info.FechaBaja.ToString(), ModEnums.FieldType.DateTime),
+            new CLS_FieldValues(Fields.Porcentaje, info.Porcentaje.ToString(), ModEnums.FieldType.Integer)
+        };
+    }
+}
