@@ -60,13 +60,11 @@ namespace BuzonTributarioCore.BusinessLayer.Funciones
             config.LicenseObjectId = project.LicenseObjectId;
             config.LicenseSerial = project.LicenseSerial;
 
-            // A user name selects SQL authentication; without one, Windows integrated security against the same server.
-            string ConnectionString(string database) => string.IsNullOrEmpty(config.Username)
-                ? $"Persist Security Info=False; Integrated Security=True; Initial Catalog={database?.Trim()}; Server={config.Server?.Trim()}"
-                : $"server={config.Server?.Trim()};uid={config.Username.Trim()};pwd={config.Password?.Trim()};database={database?.Trim()}";
-            config.SystemConnectionString = ConnectionString(config.DbSystem);
-            config.PassConnectionString = ConnectionString(config.DbPass);
-            config.EstuderConnectionString = ConnectionString(config.DbEstuder);
+            // The framework builds them: SQL authentication with a user name, Windows integrated security without one.
+            var connectionStrings = new CLS_Project().GetConnectionStringsObject(project);
+            config.SystemConnectionString = connectionStrings.SystemConnectionString;
+            config.PassConnectionString = connectionStrings.PassConnectionString;
+            config.EstuderConnectionString = connectionStrings.EstuderConnectionString;
             // CONN_STRING_SIST is the Estuder database, CONN_STRING_BOOK the System one.
             config.CONN_STRING_SIST = config.EstuderConnectionString;
             config.CONN_STRING_PASS = config.PassConnectionString;
