@@ -50,7 +50,7 @@ namespace BuzonTributario.Tests
             int nuevo = estatus.InsertIfNotExists("En espera");
             Assert.Equal(nuevo, estatus.InsertIfNotExists("En espera"));
             Assert.Equal(seeded + 1, Catalog().Rows.Count);
-            Assert.Equal(seeded + 1, Catalog().AsEnumerable().Select(r => r["Clave"]).Distinct().Count());
+            Assert.Equal(seeded + 1, Catalog().Rows.Cast<DataRow>().Select(r => r["Clave"]).Distinct().Count());
         }
 
         [Fact]

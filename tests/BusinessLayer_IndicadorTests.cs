@@ -32,7 +32,7 @@ namespace BuzonTributario.Tests
         [Fact]
         public void UpdateIndicators_StoresEveryKpiOnceByClaveWithItsState()
         {
-            new Books(new CLS_Comunicado_BAL().GetBookStructure("Pruebas"), new CLS_Declaracion_BAL().GetBookStructure("Pruebas"),
+            new Books(new CLS_Comunicado_BAL().GetBookStructure("Pruebas"), new CLS_Declaracion_BAL().GetBookStructure("Pruebas"), new CLS_DeclaracionObligacion_BAL().GetBookStructure("Pruebas"),
                 new CLS_TramiteDevolucionCompensacion_BAL().GetBookStructure("Pruebas"), new CLS_Bitacora_BAL().GetBookStructure("Pruebas"),
                 new CLS_Indicador_BAL().GetBookStructure("Pruebas")).ExecuteAssemblyBookStructure();
             var comunicados = new CLS_Comunicado_BAL();
