@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Reflection;
+using BuzonTributarioCore.BusinessLayer;
 using BuzonTributarioCore.DataLayer;
 using BuzonTributarioCore.EntityObjects;
 using LORVAVEX.EVRERA.DataAccess;
@@ -18,35 +18,10 @@ namespace BuzonTributario.Tests
 
         public void Dispose() => db.Dispose();
 
-        /// <summary>A book whose template has one header field per FieldNames constant of the entity.</summary>
-        private class Setup : CLS_AssemblyStructure
-        {
-            private readonly List<CLS_BookStructure> books = new List<CLS_BookStructure>();
-
-            public Setup Book(string name, Type info)
-            {
-                var fields = new CLS_Template_Field_Collection();
-                foreach (FieldInfo f in info.GetNestedType("FieldNames").GetFields().Where(f => f.Name != "Id"))
-                {
-                    Type t = Nullable.GetUnderlyingType(info.GetProperty(f.Name).PropertyType) ?? info.GetProperty(f.Name).PropertyType;
-                    fields.Add(new CLS_Template_Fields { SectionType = 'E', FieldName = (string)f.GetValue(null), Length = 4000,
-                        FieldType = t == typeof(DateTime) ? "FECHA" : t == typeof(string) ? "TEXTO" : "NUMERO" });
-                }
-                books.Add(new CLS_BookStructure("Pruebas", new CLS_BookInfo { Name = name }, "Book", new CLS_Template { Version = "1", Fields = fields }));
-                return this;
-            }
-
-            public override string GetAssemblyName() => "Pruebas";
-            public override string GetAssemblyDescription() => "";
-            public override System.Drawing.Image GetAssemblyIcon() => null;
-            public override string GetAssemblyUrl() => "";
-            public override List<CLS_BookStructure> GetDefaultBookStruct() => books;
-        }
-
         [Fact]
         public void Comunicado_IsInsertedReadFoundUpdatedAndSoftDeleted()
         {
-            new Setup().Book(CLS_Comunicado_DAL.BookName, typeof(CLS_Comunicado_Info)).ExecuteAssemblyBookStructure();
+            new BalBooks(new CLS_Comunicado_BAL().GetBookStructure("BuzonTributario"));
             var dal = new CLS_Comunicado_DAL();
             Assert.Equal(0, dal.GetLastId());
 
@@ -76,7 +51,7 @@ namespace BuzonTributario.Tests
         [Fact]
         public void Notificacion_TSqlQueriesReturnTheRightRows()
         {
-            new Setup().Book(CLS_Notificacion_DAL.BookName, typeof(CLS_Notificacion_Info)).ExecuteAssemblyBookStructure();
+            new BalBooks(new CLS_Notificacion_BAL().GetBookStructure("BuzonTributario"));
             var dal = new CLS_Notificacion_DAL();
             int late = dal.Insert(new CLS_Notificacion_Info { FechaRecuperacion = new DateTime(2024, 12, 1), FolioAdministrativo = "A'1", Prioridad = CLS_Notificacion_Info.Priority.Alta });
             int early = dal.Insert(new CLS_Notificacion_Info { FechaRecuperacion = new DateTime(2024, 2, 1), FolioAdministrativo = "B2", Prioridad = CLS_Notificacion_Info.Priority.Baja });
@@ -93,7 +68,7 @@ namespace BuzonTributario.Tests
         [Fact]
         public void Attachment_IsSavedReadBackAndItsNameCopiedToTheRow()
         {
-            new Setup().Book(CLS_Notificacion_DAL.BookName, typeof(CLS_Notificacion_Info)).ExecuteAssemblyBookStructure();
+            new BalBooks(new CLS_Notificacion_BAL().GetBookStructure("BuzonTributario"));
             var dal = new CLS_Notificacion_DAL();
             int id = dal.Insert(new CLS_Notificacion_Info { FechaRecuperacion = DateTime.Today, FolioAdministrativo = "N-1" });
             CLS_BookInfo book = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer.CLS_Book().GetBook(CLS_Notificacion_DAL.BookName);

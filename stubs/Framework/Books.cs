@@ -76,7 +76,7 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer
         }
     }
 
-    /// <summary>The book registry (dbBooks), the templates (dbBookFields) and the rows, shared by the classes above.</summary>
+    /// <summary>The book registry (dbBooks), the templates (dbBookFields), the attachments (dbFilesUploaded) and the rows.</summary>
     internal static class BookStore
     {
         private const string Registry =
@@ -84,7 +84,9 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer
             "AssemblyName NVARCHAR(200), Kind NVARCHAR(50), HeaderTable NVARCHAR(50), DetailTable NVARCHAR(50), ActualFolio INTEGER, TemplateVersion NVARCHAR(50)); " +
             "CREATE TABLE IF NOT EXISTS dbBookFields (BookId INTEGER, SectionType NVARCHAR(1), FieldName NVARCHAR(200) COLLATE NOCASE, FieldType NVARCHAR(20), " +
             "Description NVARCHAR(500), Coord_X INTEGER, Coord_Y INTEGER, Width INTEGER, TabIndex INTEGER, Length INTEGER, MultiLine INTEGER, " +
-            "PRIMARY KEY (BookId, SectionType, FieldName))";
+            "PRIMARY KEY (BookId, SectionType, FieldName)); " +
+            "CREATE TABLE IF NOT EXISTS dbFilesUploaded (Id INTEGER PRIMARY KEY, Cve_Bloq INTEGER, Seccion NVARCHAR(1), Enc_Det INTEGER, Campo NVARCHAR(200) COLLATE NOCASE, " +
+            "FileName NVARCHAR(500), FileSize INTEGER, ContentType NVARCHAR(100), FileData BLOB, UserInitials NVARCHAR(10), UploadDate DATETIME)";
 
         private static readonly string[] Months = { "Enero", "Febrero", "Marzo", "Abril", "Mayo", "Junio", "Julio", "Agosto", "Septiembre", "Octubre", "Noviembre", "Diciembre" };
 
@@ -413,17 +415,13 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer
     /// <summary>Attachments of book fields, kept in dbFilesUploaded (Cve_Bloq = book id, Enc_Det = row, Campo = field).</summary>
     public class CLS_FileFieldAttachmentBAL
     {
-        private const string Table =
-            "CREATE TABLE IF NOT EXISTS dbFilesUploaded (Id INTEGER PRIMARY KEY, Cve_Bloq INTEGER, Seccion NVARCHAR(1), Enc_Det INTEGER, Campo NVARCHAR(200) COLLATE NOCASE, " +
-            "FileName NVARCHAR(500), FileSize INTEGER, ContentType NVARCHAR(100), FileData BLOB, UserInitials NVARCHAR(10), UploadDate DATETIME)";
-
         public string ConnectionString { get; set; } = GLOBAL.CONFIG?.SystemConnectionString;
 
         /// <summary>Stores the file; a file already kept for the same field of the same row is replaced.</summary>
         public void Save(CLS_FileFieldAttachInfo info)
         {
             Hashtable key = Key(info.BookId, info.SectionType, info.RowId, info.FieldName);
-            SqlHelper.ExecuteNonQuery(Table, ConnectionString);
+            LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.BookStore.EnsureRegistry(ConnectionString);
             SqlHelper.ExecuteNonQuery("DELETE FROM dbFilesUploaded WHERE Cve_Bloq = @book AND Seccion = @section AND Enc_Det = @row AND Campo = @field", key, ConnectionString);
             key["@name"] = info.FileName;
             key["@size"] = info.FileSize > 0 ? info.FileSize : info.FileData?.LongLength ?? 0;
@@ -441,7 +439,7 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer
 
         private object Get(string column, int bookId, string sectionType, int rowId, string fieldName)
         {
-            SqlHelper.ExecuteNonQuery(Table, ConnectionString);
+            LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.BookStore.EnsureRegistry(ConnectionString);
             return SqlHelper.ExecuteScalar($"SELECT {column} FROM dbFilesUploaded WHERE Cve_Bloq = @book AND Seccion = @section AND Enc_Det = @row AND Campo = @field",
                 Key(bookId, sectionType, rowId, fieldName), ConnectionString);
         }

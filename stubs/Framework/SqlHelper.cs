@@ -196,7 +196,7 @@ namespace LORVAVEX.EVRERA.DataAccess
                 if (altered == create) return;
                 string copy = table + "_alter";
                 command.Parameters.Clear();
-                command.CommandText = $"{Regex.Replace(altered, @"^CREATE TABLE\s+\[?\w+\]?", "CREATE TABLE [" + copy + "]", RegexOptions.IgnoreCase)}; " +
+                command.CommandText = $"{Regex.Replace(altered, @"^CREATE TABLE\s+(IF NOT EXISTS\s+)?[\[""]?\w+[\]""]?", "CREATE TABLE [" + copy + "]", RegexOptions.IgnoreCase)}; " +
                                       $"INSERT INTO [{copy}] SELECT * FROM [{table}]; DROP TABLE [{table}]; ALTER TABLE [{copy}] RENAME TO [{table}];";
                 command.ExecuteNonQuery();
             }

@@ -39,6 +39,7 @@ namespace LORVAVEX.EVRERA.DataAccess
             code = Regex.Replace(code, @"\bTRUNCATE\s+TABLE\b", "DELETE FROM", Options);
             code = Regex.Replace(code, @"\bINFORMATION_SCHEMA\.COLUMNS\b", "INFORMATION_SCHEMA_COLUMNS", Options);
             code = Regex.Replace(code, @"\s+COLLATE\s+DATABASE_DEFAULT\b", "", Options);
+            code = Regex.Replace(code, @"\b((?:N)?VARCHAR)\s*\(\s*MAX\s*\)", "$1(-1)", Options);
             code = Regex.Replace(code, $@"\+\s*(?={Mark})|(?<={Mark}\d+{Mark})\s*\+", " || ");
             code = RewriteCalls(code, "CONVERT", args => args.Count >= 2 && Regex.IsMatch(args[0], @"^\s*date(time)?\s*$", Options) ? $"conv103({args[1]})" : null);
             code = RewriteCalls(code, "CAST", args => args.Count == 1 && Regex.IsMatch(args[0], @"\s+AS\s+DATE\s*$", Options) ? $"date({Regex.Replace(args[0], @"\s+AS\s+DATE\s*$", "", Options)})" : null);
@@ -220,7 +221,7 @@ namespace LORVAVEX.EVRERA.DataAccess
         {
             public override object Invoke(object[] args)
             {
-                Match m = Regex.Match(args[0]?.ToString() ?? "", @"CHAR\s*\(\s*(\w+)\s*\)", RegexOptions.IgnoreCase);
+                Match m = Regex.Match(args[0]?.ToString() ?? "", @"CHAR\s*\(\s*(-?\w+)\s*\)", RegexOptions.IgnoreCase);
                 if (!m.Success) return DBNull.Value;
                 return m.Groups[1].Value.Equals("MAX", StringComparison.OrdinalIgnoreCase) ? -1 : (object)int.Parse(m.Groups[1].Value);
             }

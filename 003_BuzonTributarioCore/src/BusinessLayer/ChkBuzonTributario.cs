@@ -20,7 +20,6 @@ using LORVAVEX.EVRERA;
 using LORVAVEX.EVRERA.BusinessLayer;
 using LORVAVEX.EVRERA.Clases;
 using LORVAVEX.EVRERA.DataAccess;
-using BuzonTributarioCore.Framework;
 using BuzonTributarioCore.Properties;
 using System.IO;
 

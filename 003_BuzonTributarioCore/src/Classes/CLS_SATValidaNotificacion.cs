@@ -1,3 +1,4 @@
+using BuzonTributarioCore.EntityObjects;
 using System;
 using System.Windows.Forms;
 
