@@ -79,7 +79,7 @@ namespace DevExpress.XtraBars
 namespace DevExpress.XtraBars.Ribbon
 {
     [Flags]
-    public enum RibbonItemStyles { Default = 0, Large = 1, SmallWithText = 2, SmallWithoutText = 4, All = 7 }
+    public enum RibbonItemStyles { Default = 0, Large = 1, All = 7 }
 
     public class RibbonBarItems : List<BarItem>
     {

@@ -223,7 +223,7 @@ namespace DevExpress.XtraEditors.Repository
 
 namespace DevExpress.XtraEditors.DXErrorProvider
 {
-    public enum ErrorType { None, Default, Information, Warning, Critical, User1, User2, User3 }
+    public enum ErrorType { None, User1 }
 
     public class GetErrorIconEventArgs : EventArgs
     {
@@ -238,20 +238,12 @@ namespace DevExpress.XtraEditors.DXErrorProvider
     {
         public static event GetErrorIconEventHandler GetErrorIcon;
 
-        /// <summary>The icon of an error type: the one GetErrorIcon gives, else the system icon of that kind.</summary>
+        /// <summary>The icon of an error type: the one a GetErrorIcon handler gives (null when none does).</summary>
         public static Image GetErrorIconInternal(ErrorType type)
         {
             GetErrorIconEventArgs e = new GetErrorIconEventArgs(type);
             GetErrorIcon?.Invoke(e);
-            if (e.ErrorIcon != null) return e.ErrorIcon;
-            switch (type)
-            {
-                case ErrorType.Information: return SystemIcons.Information.ToBitmap();
-                case ErrorType.Warning: return SystemIcons.Warning.ToBitmap();
-                case ErrorType.Default:
-                case ErrorType.Critical: return SystemIcons.Error.ToBitmap();
-                default: return null;
-            }
+            return e.ErrorIcon;
         }
     }
 }

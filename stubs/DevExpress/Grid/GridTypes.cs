@@ -22,7 +22,7 @@ namespace DevExpress.Utils.Drawing
 
 namespace DevExpress.XtraGrid
 {
-    public enum ColumnSortMode { Default, Value, DisplayText, Custom }
+    public enum ColumnSortMode { Default, Custom }
 
     public class GridSummaryItem
     {
@@ -48,8 +48,6 @@ namespace DevExpress.XtraGrid
                 case SummaryItemType.Count: result = values.Count; break;
                 case SummaryItemType.Sum: result = numbers.Sum(); break;
                 case SummaryItemType.Average: result = numbers.Count == 0 ? 0m : numbers.Average(); break;
-                case SummaryItemType.Min: result = numbers.Count == 0 ? (object)null : numbers.Min(); break;
-                case SummaryItemType.Max: result = numbers.Count == 0 ? (object)null : numbers.Max(); break;
                 default: return "";
             }
             string format = DisplayFormat == "" ? "{0}" : DisplayFormat.Contains("{0") ? DisplayFormat : "{0:" + DisplayFormat + "}";
@@ -154,7 +152,7 @@ namespace DevExpress.XtraGrid.Controls
 
 namespace DevExpress.XtraGrid.Views.Base
 {
-    public enum ScrollVisibility { Auto, Always, Never }
+    public enum ScrollVisibility { Auto, Always }
 
     public abstract class BaseView : Component, ISupportInitialize
     {
@@ -237,7 +235,7 @@ namespace DevExpress.XtraGrid.Views.Base
 
 namespace DevExpress.XtraGrid.Views.Grid
 {
-    public enum DrawFocusRectStyle { None, CellFocus, RowFocus, RowFullFocus }
+    public enum DrawFocusRectStyle { CellFocus, RowFocus, RowFullFocus }
 
     public class RowStyleEventArgs : EventArgs
     {

@@ -239,8 +239,6 @@ namespace DevExpress.XtraGrid.Views.Grid
                     CustomColumnSort?.Invoke(this, e);
                     result = e.Handled ? e.Result : CompareValues(va, vb);
                 }
-                else if (column.SortMode == ColumnSortMode.DisplayText)
-                    result = string.Compare(GetDisplayText(column, a), GetDisplayText(column, b), StringComparison.CurrentCulture);
                 else result = CompareValues(va, vb);
                 if (result != 0) return sort.SortOrder == ColumnSortOrder.Descending ? -result : result;
             }

@@ -10,13 +10,13 @@ using DevExpress.XtraLayout.Utils;
 
 namespace DevExpress.XtraLayout.Utils
 {
-    public enum LayoutVisibility { Always, Never, OnlyInCustomization, OnlyInRuntime }
+    public enum LayoutVisibility { Always, Never }
 }
 
 namespace DevExpress.XtraLayout
 {
-    public enum SizeConstraintsType { Default, SupportHorzAlignment, Custom }
-    public enum TextAlignModeItem { UseParentOptions, AutoSize, CustomSize, UseTextAlignModeOptions }
+    public enum SizeConstraintsType { Default, Custom }
+    public enum TextAlignModeItem { UseParentOptions, AutoSize, CustomSize }
 
     public abstract class BaseLayoutItem : Component, ISupportInitialize
     {
@@ -108,7 +108,7 @@ namespace DevExpress.XtraLayout
                 bool sy = stretchY && item.Location.Y + item.Size.Height >= content.Height - 1;
                 Rectangle r = new Rectangle(content.X + item.Location.X, content.Y + item.Location.Y,
                     Math.Max(0, item.Size.Width + (sx ? dw : 0)), Math.Max(0, item.Size.Height + (sy ? dh : 0)));
-                bool visible = shown && item.Visibility != LayoutVisibility.Never && item.Visibility != LayoutVisibility.OnlyInCustomization;
+                bool visible = shown && item.Visibility != LayoutVisibility.Never;
                 if (item is LayoutControlGroup inner)
                 {
                     Padding indent = inner.GroupBordersVisible ? GroupIndent : Padding.Empty;

@@ -12,10 +12,10 @@ using System.Windows.Forms;
 namespace DevExpress.Utils
 {
     public enum DefaultBoolean { True, False, Default }
-    public enum FormatType { None, Numeric, DateTime, Custom }
+    public enum FormatType { None, Numeric, DateTime }
     public enum HorzAlignment { Default, Near, Center, Far }
-    public enum VertAlignment { Default, Top, Center, Bottom }
-    public enum ToolTipAnchor { Default, Object, Cursor }
+    public enum VertAlignment { Default, Top }
+    public enum ToolTipAnchor { Default }
 
     public class FormatInfo
     {
@@ -195,6 +195,6 @@ namespace DevExpress.LookAndFeel
 
 namespace DevExpress.Data
 {
-    public enum SummaryItemType { Sum, Min, Max, Count, Average, Custom, None }
+    public enum SummaryItemType { Sum, Count, Average }
     public enum ColumnSortOrder { None, Ascending, Descending }
 }
