@@ -15,7 +15,6 @@ using LORVAVEX.EVRERA.BackgroundTask;
 using LORVAVEX.EVRERA.Utils;
 using LORVAVEX.EVRERA.Controls;
 
-using BuzonTributarioCore.CustomException;
 using BuzonTributarioCore.EntityObjects;
 using BuzonTributarioCore.BusinessLayer;
 using BuzonTributarioCore.Classes;
@@ -224,7 +223,7 @@ namespace BuzonTributario
                 SetMessageToSplash("Por favor espere...", "Sincronizando declaraciones");
                 CLS_SATDeclaraciones SATProcess = new CLS_SATDeclaraciones()
                 {
-                    CurrentProcess = CLS_SATDeclaraciones.Process.Download,
+                    CurrentProcess = CLS_SATDeclaraciones.Process.Declaraciones,
                     Ejercicio = Ejercicio,
                     IsHistoric = false,
                     TimeOut = 0,
@@ -267,7 +266,7 @@ namespace BuzonTributario
                 SetMessageToSplash("Por favor espere...", "Sincronizando obligaciones de declaraciones");
                 CLS_SATDeclaraciones SATProcess = new CLS_SATDeclaraciones()
                 {
-                    CurrentProcess = CLS_SATDeclaraciones.Process.MandatoryDeclarations,
+                    CurrentProcess = CLS_SATDeclaraciones.Process.Obligaciones,
                     Ejercicio = Ejercicio,
                     IsHistoric = false,
                     TimeOut = 0,
@@ -355,7 +354,7 @@ namespace BuzonTributario
                 SetMessageToSplash("Por favor espere...", "Sincronizando acuses");
                 CLS_SATDeclaraciones SATProcess = new CLS_SATDeclaraciones()
                 {
-                    CurrentProcess = CLS_SATDeclaraciones.Process.Acuse,
+                    CurrentProcess = CLS_SATDeclaraciones.Process.Acuses,
                     Ejercicio = Ejercicio,
                     IsHistoric = false,
                     TimeOut = 0,
@@ -395,7 +394,7 @@ namespace BuzonTributario
                 SetMessageToSplash("Por favor espere...", "Sincronizando acuses de pago");
                 CLS_SATDeclaraciones SATProcess = new CLS_SATDeclaraciones()
                 {
-                    CurrentProcess = CLS_SATDeclaraciones.Process.Pago,
+                    CurrentProcess = CLS_SATDeclaraciones.Process.Pagadas,
                     Ejercicio = Ejercicio,
                     IsHistoric = false,
                     TimeOut = 0
@@ -438,7 +437,7 @@ namespace BuzonTributario
                 SetMessageToSplash("Por favor espere...", "Sincronizando declaraciones anual");
                 CLS_SATDeclaracionAnual SATProcess = new CLS_SATDeclaracionAnual
                 {
-                    CurrentProcess = CLS_SATDeclaracionAnual.Process.Download,
+                    CurrentProcess = CLS_SATDeclaracionAnual.Process.Declaraciones,
                     TimeOut = 0
                 };
                 SATProcess.OnProgressChanged += (s, e) =>
@@ -475,7 +474,7 @@ namespace BuzonTributario
                 SetMessageToSplash("Por favor espere...", "Sincronizando acuses anual");
                 CLS_SATDeclaracionAnual SATProcess = new CLS_SATDeclaracionAnual
                 {
-                    CurrentProcess = CLS_SATDeclaracionAnual.Process.Acuse,
+                    CurrentProcess = CLS_SATDeclaracionAnual.Process.Acuses,
                     TimeOut = 0
                 };
                 SATProcess.OnProgressChanged += (s, e) =>
@@ -512,7 +511,7 @@ namespace BuzonTributario
                 SetMessageToSplash("Por favor espere...", "Sincronizando acuses de pago anual");
                 CLS_SATDeclaracionAnual SATProcess = new CLS_SATDeclaracionAnual
                 {
-                    CurrentProcess = CLS_SATDeclaracionAnual.Process.Pago,
+                    CurrentProcess = CLS_SATDeclaracionAnual.Process.Pagadas,
                     TimeOut = 0
                 };
                 SATProcess.OnProgressChanged += (s, e) =>
@@ -549,7 +548,7 @@ namespace BuzonTributario
                 SetMessageToSplash("Por favor espere...", "Sincronizando obligaciones anual");
                 CLS_SATDeclaracionAnual SATProcess = new CLS_SATDeclaracionAnual
                 {
-                    CurrentProcess = CLS_SATDeclaracionAnual.Process.ObligatoriasAnuales,
+                    CurrentProcess = CLS_SATDeclaracionAnual.Process.Obligaciones,
                     TimeOut = 0
                 };
                 SATProcess.OnProgressChanged += (s, e) =>

@@ -267,7 +267,7 @@ namespace BuzonTributario
                         FirmaElectronica = data.EFirma,
                         SelloDigital = data.SelloDigital,
                         ValidationBy = IsByAcuse ? 
-                            CLS_SATValidaNotificacion.ValidationOptions.NumeroOperacion : CLS_SATValidaNotificacion.ValidationOptions.NumeroNotificacion,
+                            CLS_SATValidaNotificacion.ValidationOptions.Acuse : CLS_SATValidaNotificacion.ValidationOptions.Constancia,
                     };
 
                     frm.Controls.Add(web_browser);
@@ -290,7 +290,7 @@ namespace BuzonTributario
             }
             catch (Exception ex)
             {
-                // Any failure gives null, which SaveValidationResult stores as ValidStatus.Error.
+                // Any failure gives null, which SaveValidationResult stores as ValidStatus.NoValidado.
                 return null;
             }
         }
@@ -307,7 +307,7 @@ namespace BuzonTributario
 
                 if (!IsValid.HasValue)
                 {
-                    notificacionInfo.Valido = CLS_Notificacion_Info.ValidStatus.Error;
+                    notificacionInfo.Valido = CLS_Notificacion_Info.ValidStatus.NoValidado;
                     Message = "El documento no se pudo validar.";
                 }
                 else

@@ -236,7 +236,7 @@ namespace BuzonTributario
                 // OnError or OnFinished.
                 CLS_SATDeclaraciones SATProcess = new CLS_SATDeclaraciones()
                 {
-                    CurrentProcess = CLS_SATDeclaraciones.Process.StatusCompensacionDevolucion,
+                    CurrentProcess = CLS_SATDeclaraciones.Process.Tramites,
                     TimeOut = 0,
                     WaitForFinish = false
                 };

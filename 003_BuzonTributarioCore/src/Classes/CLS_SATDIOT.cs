@@ -64,6 +64,10 @@ namespace BuzonTributarioCore.Classes
         #region [Properties]
         public DateTime InitialDate { get; set; }
         public DateTime EndDate { get; set; }
+        /// <summary>
+        /// Declarations read from the result table in this run, stored or already there.
+        /// </summary>
+        public int StatementsFoundCount { get; private set; }
         private CLS_Declaracion_BAL declaracionBAL;
         private Steps currentStep;
         protected override CLS_Bitacora_Info.SyncProcessType SyncProcess { get; set; } = CLS_Bitacora_Info.SyncProcessType.DeclaracionInformativa;
@@ -263,6 +267,7 @@ namespace BuzonTributarioCore.Classes
                             OrigenDeclaracion = "Informativa"
                         };
 
+                        StatementsFoundCount++;
                         this.ProgressChanged($"Revisando {declaraEntity.NoOperacion}.", "Declaraciones");
                         // The operation number is the duplicate key, so a declaration already
                         // stored is never saved a second time. Re-running over the same range is
