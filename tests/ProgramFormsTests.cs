@@ -33,7 +33,6 @@ namespace BuzonTributario.Tests
         /// <summary>Stores one row for the form; gives the form, its grid, whether it needs a search, and a field and value of the row.</summary>
         private static (Form, string, bool, string, object) Arrange(string form)
         {
-            int year = DateTime.Now.Year;
             switch (form)
             {
                 case "ContactsForm":
@@ -59,7 +58,7 @@ namespace BuzonTributario.Tests
                     return (declaraciones, "DeclaracionesGridControl", true, "NoOperacion", 9000000002L);
                 case "xBTP130010":
                     new BalBooks(new CLS_TramiteDevolucionCompensacion_BAL().GetBookStructure("BuzonTributario"), new CLS_Declaracion_BAL().GetBookStructure("BuzonTributario"));
-                    new CLS_TramiteDevolucionCompensacion_BAL().Save(new CLS_TramiteDevolucionCompensacion_Info { NumeroControl = "DC-1", Ejercicio = year, FechaPresentacion = DateTime.Today });
+                    new CLS_TramiteDevolucionCompensacion_BAL().Save(new CLS_TramiteDevolucionCompensacion_Info { NumeroControl = "DC-1", Ejercicio = DateTime.Now.Year, FechaPresentacion = DateTime.Today });
                     return (new xBTP130010(), "TramitesGridControl", false, "NumeroControl", "DC-1");
             }
             throw new ArgumentException(form);
