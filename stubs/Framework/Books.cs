@@ -199,7 +199,7 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer
         {
             switch ((field.FieldType ?? "").ToUpperInvariant())
             {
-                case "NUMERO": return "NUMERIC";
+                case "NUMERO": return "FLOAT";
                 case "FECHA": return "DATETIME";
                 case "CLAVE": return "INTEGER";
                 case "ARCHIVO": return "NVARCHAR(500) COLLATE NOCASE";

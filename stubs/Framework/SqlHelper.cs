@@ -58,7 +58,7 @@ namespace LORVAVEX.EVRERA.DataAccess
             Run(sql, parameters, connectionString, command =>
             {
                 using (var reader = command.ExecuteReader())
-                    if (reader.FieldCount > 0 && result == null) result = Load(reader);
+                    if (reader.FieldCount > 0 && result == null) result = Load(reader, command.CommandText);
             });
             return result ?? new DataTable();
         }
@@ -99,20 +99,24 @@ namespace LORVAVEX.EVRERA.DataAccess
 
         /// <summary>
         /// A stored procedure is a script &lt;name&gt;.sql in the Procedures folder beside the program; its parameters are
-        /// bound by name. The value of the script's first result is returned.
+        /// bound by name, one the caller leaves out is NULL (as an optional T-SQL parameter). The value of the script's first result is returned.
         /// </summary>
         public static object ExecuteStoredProcedure(string procedure, Hashtable parameters, string connectionString)
-            => ExecuteScalar(ProcedureScript(procedure), parameters, connectionString);
+            => ExecuteScalar(ProcedureScript(procedure, ref parameters), parameters, connectionString);
 
         public static DataTable GetTableFromStoredProcedure(string procedure, Hashtable parameters, string connectionString)
-            => ExecuteDatatable(ProcedureScript(procedure), parameters, connectionString, 0);
+            => ExecuteDatatable(ProcedureScript(procedure, ref parameters), parameters, connectionString, 0);
 
-        private static string ProcedureScript(string procedure)
+        private static string ProcedureScript(string procedure, ref Hashtable parameters)
         {
             string name = Regex.Replace(procedure ?? "", @"^.*[\.\]]\[?|\]$", "");
             string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Procedures", name + ".sql");
             if (!File.Exists(path)) throw new Exception($"Could not find stored procedure '{procedure}'.");
-            return File.ReadAllText(path);
+            string script = File.ReadAllText(path);
+            parameters = new Hashtable(parameters ?? new Hashtable(), StringComparer.OrdinalIgnoreCase);
+            foreach (Match m in Regex.Matches(script, @"@\w+"))
+                if (!parameters.ContainsKey(m.Value) && !parameters.ContainsKey(m.Value.Substring(1))) parameters[m.Value] = null;
+            return script;
         }
 
         /// <summary>Opens a connection to the database file the connection string names, with the T-SQL helpers in place.</summary>
@@ -120,14 +124,23 @@ namespace LORVAVEX.EVRERA.DataAccess
         {
             string database = DatabaseName(connectionString);
             if (string.IsNullOrEmpty(database)) throw new Exception("La cadena de conexión no indica la base de datos.");
+            bool created = !File.Exists(DatabaseFile(database));
             var connection = new SqliteConnection($"Data Source={DatabaseFile(database)};Version=3;Default Timeout=30");
             connection.Open();
             using (var command = connection.CreateCommand())
             {
-                command.CommandText = "PRAGMA busy_timeout = 30000; " + TSqlTranslator.SchemaViews;
+                command.CommandText = "PRAGMA busy_timeout = 30000; " + TSqlTranslator.SchemaViews + (created ? SemaforoSchema(database) : "");
                 command.ExecuteNonQuery();
             }
             return connection;
+        }
+
+        /// <summary>The semáforo stand-in's tables (Semaforo.sql beside the program) for the database Config\configServerSemaforo.xml names.</summary>
+        private static string SemaforoSchema(string database)
+        {
+            string settings = Path.Combine(Environment.CurrentDirectory, "Config", "configServerSemaforo.xml");
+            return File.Exists(settings) && Regex.IsMatch(File.ReadAllText(settings), $@"<DataBase>\s*{Regex.Escape(database)}\s*</DataBase>", RegexOptions.IgnoreCase)
+                ? File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Semaforo.sql")) : "";
         }
 
         private static void Run(string sql, Hashtable parameters, string connectionString, Action<SqliteCommand> execute)
@@ -135,6 +148,19 @@ namespace LORVAVEX.EVRERA.DataAccess
             string file = DatabaseFile(DatabaseName(connectionString) ?? "");
             SqliteTransaction transaction = CHKConnections?.TransactionFor(file);
             SqliteConnection connection = transaction?.Connection ?? Open(connectionString);
+            var values = parameters == null ? new Hashtable() : new Hashtable(parameters);
+            SqliteCommand Command(string text)
+            {
+                var command = new SqliteCommand(text, connection, transaction);
+                foreach (DictionaryEntry p in values)
+                {
+                    string name = p.Key.ToString();
+                    if (!Regex.IsMatch(text, "@" + Regex.Escape(name.TrimStart('@')) + @"\b", RegexOptions.IgnoreCase)) continue;
+                    command.Parameters.Add(new SqliteParameter(name.StartsWith("@") ? name : "@" + name, ToDbValue(p.Value)));
+                }
+                return command;
+            }
+            bool skip = false;
             try
             {
                 foreach (string statement in TSqlTranslator.Translate(sql, out List<string> databases))
@@ -145,17 +171,24 @@ namespace LORVAVEX.EVRERA.DataAccess
                         AlterColumn(connection, transaction, table, column, type);
                         continue;
                     }
-                    using (var command = new SqliteCommand(statement, connection, transaction))
+                    // A batch's variables (DECLARE @v [= x], SELECT @v = …) are parameters whose values it sets; IF c BEGIN … END skips on false.
+                    Match control = Regex.Match(statement, @"^\s*(?:(END)|IF\s+(.+?)\s+BEGIN|DECLARE\s+(@\w+)\s+\S+?(?:\s*=\s*(.+?))?|SELECT\s+(@\w+)\s*=\s*(.+?))\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                    if (skip && !control.Groups[1].Success) continue;
+                    if (control.Success)
                     {
-                        if (parameters != null)
-                            foreach (DictionaryEntry p in parameters)
-                            {
-                                string name = p.Key.ToString();
-                                if (!Regex.IsMatch(statement, "@" + Regex.Escape(name.TrimStart('@')) + @"\b", RegexOptions.IgnoreCase)) continue;
-                                command.Parameters.Add(new SqliteParameter(name.StartsWith("@") ? name : "@" + name, ToDbValue(p.Value)));
-                            }
-                        execute(command);
+                        string variable = control.Groups[3].Success ? control.Groups[3].Value : control.Groups[5].Value;
+                        string expression = control.Groups[2].Success ? $"CASE WHEN {control.Groups[2].Value} THEN 1 ELSE 0 END" : control.Groups[4].Value + control.Groups[6].Value;
+                        if (control.Groups[3].Success) values[variable] = DBNull.Value;
+                        skip = false;
+                        if (expression.Length > 0)
+                            using (var command = Command("SELECT " + expression))
+                            using (var reader = command.ExecuteReader())
+                                while (reader.Read())
+                                    if (control.Groups[2].Success) skip = Convert.ToInt32(reader.GetValue(0)) == 0;
+                                    else values[variable] = reader.GetValue(0);
+                        continue;
                     }
+                    using (var command = Command(statement)) execute(command);
                 }
             }
             finally
@@ -202,7 +235,9 @@ namespace LORVAVEX.EVRERA.DataAccess
             }
         }
 
-        private static DataTable Load(IDataReader reader)
+        private static readonly Dictionary<string, Type> CastTypes = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase) { { "FLOAT", typeof(double) }, { "BIT", typeof(bool) } };
+
+        private static DataTable Load(IDataReader reader, string sql = "")
         {
             var rows = new List<object[]>();
             while (reader.Read())
@@ -222,7 +257,10 @@ namespace LORVAVEX.EVRERA.DataAccess
                 while (table.Columns.Contains(name)) name += "1";
                 Type type;
                 try { type = reader.GetFieldType(i) ?? typeof(object); } catch (Exception) { type = typeof(object); }
-                if (rows.Any(r => r[i] != DBNull.Value && !type.IsInstanceOfType(r[i])))
+                // A column without a declared type (an expression) takes the type of its CAST(… AS type), as SQL Server gives it.
+                Match cast = Regex.Match(sql, $@"\bAS\s+(\w+)\s*\)\s*(?:AS\s+)?\[?{Regex.Escape(name)}\]?(?!\w)", RegexOptions.IgnoreCase);
+                if (type == typeof(object) && cast.Success && CastTypes.TryGetValue(cast.Groups[1].Value, out Type castType)) type = castType;
+                else if (rows.Any(r => r[i] != DBNull.Value && !type.IsInstanceOfType(r[i])))
                     type = rows.Select(r => r[i]).Where(v => v != DBNull.Value).Select(v => v.GetType()).Distinct().Count() == 1 ? rows.First(r => r[i] != DBNull.Value)[i].GetType() : typeof(object);
                 table.Columns.Add(name, type);
             }

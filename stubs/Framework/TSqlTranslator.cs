@@ -51,8 +51,12 @@ namespace LORVAVEX.EVRERA.DataAccess
             });
             databases = attached.Distinct(StringComparer.OrdinalIgnoreCase).ToList();
 
+            // A batch with variables or a transaction: its TRAN/TRY wrappers and CATCH block go (each statement commits alone) and a statement
+            // starts on each line that opens with a keyword; SqlHelper.Run keeps the variables and IF … BEGIN … END.
+            bool batch = Regex.IsMatch(code, @"\bDECLARE\s+@|\bBEGIN\s+TRAN\b", Options);
+            if (batch) code = Regex.Replace(code, @"\bBEGIN\s+CATCH\b.*?\bEND\s+CATCH\b|\b(?:BEGIN|COMMIT)\s+TRAN\b|\b(?:BEGIN|END)\s+TRY\b", "", Options);
             var statements = new List<string>();
-            foreach (string piece in code.Split(';'))
+            foreach (string piece in batch ? Regex.Split(code, @"^(?=[ \t]*(?:DECLARE|SELECT|IF|INSERT|UPDATE|END)\b)|;", RegexOptions.IgnoreCase | RegexOptions.Multiline) : code.Split(';'))
             {
                 string statement = piece;
                 // SELECT … INTO #t FROM … becomes a temporary table; the batch may go on without a ';'.

@@ -113,15 +113,15 @@ namespace BuzonTributarioCore.BusinessLayer
         {
             try
             {
-                if (!Directory.Exists(@"Log\SolicitudDevolucion"))
+                if (!Directory.Exists(Path.Combine("Log", "SolicitudDevolucion")))
                 {
-                    Directory.CreateDirectory(@"Log\SolicitudDevolucion");
+                    Directory.CreateDirectory(Path.Combine("Log", "SolicitudDevolucion"));
 
                 }
                 // There is one log file per day, named by a yyyyMMdd stamp, under a path relative
                 // to the working directory. The name is fixed once, in the constructor. An
                 // instance that runs past midnight keeps writing to the earlier day's file.
-                FileNameLog = string.Format(@"Log\SolicitudDevolucion\SemaforoIVALog{0}.txt", DateTime.Now.ToString("yyyyMMdd"));
+                FileNameLog = Path.Combine("Log", "SolicitudDevolucion", string.Format("SemaforoIVALog{0}.txt", DateTime.Now.ToString("yyyyMMdd")));
                 if (!File.Exists(FileNameLog))
                 {
                     File.CreateText(FileNameLog).Close();

@@ -1322,7 +1322,7 @@ namespace BuzonTributarioCore.DataLayer
                         SELECT @IncidentNumber = IncidentNumber FROM DeclaracionIncidente WHERE IdDeclaracion = @IdDeclaracion AND ProcessName = @ProcessName
 
                         IF @IncidentNumber <= 0 BEGIN
-	                        SELECT @IncidentNumber = MAX(ISNULL(IncidentNumber,0)) + 1 FROM DeclaracionIncidente
+	                        SELECT @IncidentNumber = ISNULL(MAX(IncidentNumber),0) + 1 FROM DeclaracionIncidente
 	                        INSERT INTO DeclaracionIncidente(IdDeclaracion, IncidentNumber, ProcessName, ProcessVersion, Fecha)
 	                        VALUES(@IdDeclaracion, @IncidentNumber,  @ProcessName, 1, GETDATE())
                         END

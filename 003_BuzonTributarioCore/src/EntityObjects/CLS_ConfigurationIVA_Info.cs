@@ -15,7 +15,7 @@ namespace BuzonTributarioCore.EntityObjects
         /// Relative path, resolved against the current working directory rather than the executable
         /// folder.
         /// </summary>
-        private const string PathFileNameConfig = "Config\\configServerSemaforo.xml";
+        private static readonly string PathFileNameConfig = Path.Combine("Config", "configServerSemaforo.xml");
         #endregion
 
         public CLS_ConfigurationIVA_Info.CLS_Server_Info Connection;
