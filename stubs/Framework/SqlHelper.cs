@@ -212,6 +212,7 @@ namespace LORVAVEX.EVRERA.DataAccess
                 command.CommandText = "SELECT COUNT(*) FROM pragma_database_list WHERE name = @name";
                 command.Parameters.Add(new SqliteParameter("@name", database));
                 if (Convert.ToInt32(command.ExecuteScalar()) > 0) return;
+                if (!File.Exists(DatabaseFile(database))) Open("Database=" + database).Dispose();   // created as when opened itself
                 command.CommandText = $"ATTACH DATABASE @file AS [{database}]";
                 command.Parameters.Add(new SqliteParameter("@file", DatabaseFile(database)));
                 command.ExecuteNonQuery();
