@@ -150,9 +150,8 @@ namespace BuzonTributarioCore.Classes
                     throw new Exception("El certificado no es válido, se requiere un archivo *.key");
                 }
 
-                X509Certificate2 X_Certificado = new X509Certificate2();
                 byte[] myBin = ReadFile(FielConfig.RutaCertificado);
-                X_Certificado.Import(myBin);
+                X509Certificate2 X_Certificado = new X509Certificate2(myBin);
 
                 string MySerie = (X_Certificado.SerialNumber);
                 // Reads the raw serial bytes as ASCII characters. The loop below prepends each
@@ -255,7 +254,7 @@ namespace BuzonTributarioCore.Classes
             }
             catch (Exception ex)
             {
-
+                ErrorMessage = "CheckForFiels: " + ex.Message;
                 PerformLogOut();
                 throw new Exception("CheckForFiels: " + ex.Message);
             }
