@@ -36,6 +36,7 @@ namespace BuzonTributario.Tests
         {
             Assert.Equal(new[] { "¿Confirma que desea ejecutar el proceso de Verificación de tablas?", "Proceso terminado correctamente." }, Run("CHK"));
             Assert.NotNull(new CLS_Book().GetBook(CLS_FielTemporal_BAL.BookName));
+            Assert.Equal(new[] { "Proceso finalizado correctamente.", "Proceso finalizado correctamente." }, Run("FIX_DECLARATIONS").Concat(Run("FIX_ACUSES")));   // nothing stored yet
 
             new CLS_Declaracion_BAL().Save(new CLS_Declaracion_Info { Ejercicio = 2024, Periodo = "Enero", NoOperacion = 111, SaldoFavor = 500m, FechaPresentacion = DateTime.Now });
             Assert.Empty(Run("BTAE", "0"));

@@ -482,7 +482,7 @@ namespace BuzonTributarioCore.BusinessLayer
                 }
                 else
                 {
-                    declarations = GetEntityObjects();
+                    declarations = GetEntityObjects() ?? new List<CLS_Declaracion_Info>();
                 }
 
                 for (var i = 0; i < declarations.Count; i++)
@@ -550,7 +550,7 @@ namespace BuzonTributarioCore.BusinessLayer
                 }
                 else
                 {
-                    declarations = GetEntityObjects();
+                    declarations = GetEntityObjects() ?? new List<CLS_Declaracion_Info>();
                 }
 
                 for (var i = 0; i < declarations.Count; i++)
