@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Xml.Serialization;
 using BuzonTributarioCore.BusinessLayer;
 using BuzonTributarioCore.EntityObjects;
 using LORVAVEX.MINETRA.CoreFoundation.CHK_NET.EntityObjects;
-using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer;
-using LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer;
-using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
-using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects;
 using Xunit;
 
 namespace BuzonTributario.Tests
@@ -34,30 +29,13 @@ namespace BuzonTributario.Tests
             return File.ReadAllBytes(Path.Combine(db.Folder, "fiel.cer"));
         }
 
-        private void OpenSsl(string arguments)
-        {
-            var info = new ProcessStartInfo("openssl", arguments) { WorkingDirectory = db.Folder, UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true };
-            using (Process process = Process.Start(info))
-            {
-                process.StandardOutput.ReadToEnd();
-                string error = process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, error);
-            }
-        }
+        private void OpenSsl(string arguments) => Fiel.OpenSsl(db.Folder, arguments);
 
         /// <summary>The FIEL record as the book's form captures it: the .cer as attachment of RutaCertificado.</summary>
         private int CaptureFiel(byte[] certificate)
         {
             new BalBooks(new CLS_FielTemporal_BAL().GetBookStructure("BuzonTributario"));
-            int id = Functions.InsertinBook(CLS_FielTemporal_BAL.BookName, new List<CLS_FieldValues>
-            {
-                new CLS_FieldValues("RutaCertificado", "fiel.cer"), new CLS_FieldValues("RutaKey", "fiel.key"),
-                new CLS_FieldValues("RFC", "AAA010101AAA"), new CLS_FieldValues("ClavePrivada", "secreta")
-            });
-            CLS_BookInfo book = new CLS_Book().GetBook(CLS_FielTemporal_BAL.BookName);
-            new CLS_FileFieldAttachmentBAL().Save(new CLS_FileFieldAttachInfo { BookId = book.Id, SectionType = "E", RowId = id, FieldName = "RutaCertificado", FileName = "fiel.cer", FileData = certificate });
-            return id;
+            return Fiel.Store(certificate);
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -21,16 +20,7 @@ namespace BuzonTributario.Tests
             OpenSsl("req -new -x509 -key plain.pem -subj /CN=PRUEBA -days 2 -outform DER -out fiel.cer");
         }
 
-        private static void OpenSsl(string arguments)
-        {
-            ProcessStartInfo info = new ProcessStartInfo("openssl", arguments) { WorkingDirectory = Folder, UseShellExecute = false, RedirectStandardError = true };
-            using (Process process = Process.Start(info))
-            {
-                string error = process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, error);
-            }
-        }
+        private static void OpenSsl(string arguments) => Fiel.OpenSsl(Folder, arguments);
 
         private static string MakeKey(string name, string pkcs8Options)
         {

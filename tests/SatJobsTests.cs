@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using BuzonTributarioCore.BusinessLayer;
@@ -25,31 +24,15 @@ namespace BuzonTributario.Tests
 
         public void Dispose() => db.Dispose();
 
-        private void OpenSsl(string arguments)
-        {
-            var info = new ProcessStartInfo("openssl", arguments) { WorkingDirectory = db.Folder, UseShellExecute = false, RedirectStandardError = true };
-            using (Process process = Process.Start(info))
-            {
-                string error = process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, error);
-            }
-        }
+        private void OpenSsl(string arguments) => Fiel.OpenSsl(db.Folder, arguments);
 
         /// <summary>The FIEL as its form stores it: record plus .cer and encrypted .key attachments; gives the stored files' bytes.</summary>
         private (byte[] cer, byte[] key) StoreFiel()
         {
             OpenSsl("req -new -x509 -newkey rsa:2048 -nodes -keyout plain.pem -subj /CN=PRUEBA -days 30 -outform DER -out in.cer");
             OpenSsl("pkcs8 -topk8 -in plain.pem -v2 des3 -outform DER -passout pass:secreta -out in.key");
-            int id = Functions.InsertinBook(CLS_FielTemporal_BAL.BookName, new List<CLS_FieldValues>
-            {
-                new CLS_FieldValues("RutaCertificado", "fiel.cer"), new CLS_FieldValues("RutaKey", "fiel.key"),
-                new CLS_FieldValues("RFC", "AAA010101AAA"), new CLS_FieldValues("ClavePrivada", "secreta")
-            });
-            int bookId = new CLS_Book().GetBook(CLS_FielTemporal_BAL.BookName).Id;
             var files = (cer: File.ReadAllBytes(Path.Combine(db.Folder, "in.cer")), key: File.ReadAllBytes(Path.Combine(db.Folder, "in.key")));
-            new CLS_FileFieldAttachmentBAL().Save(new CLS_FileFieldAttachInfo { BookId = bookId, SectionType = "E", RowId = id, FieldName = "RutaCertificado", FileName = "fiel.cer", FileData = files.cer });
-            new CLS_FileFieldAttachmentBAL().Save(new CLS_FileFieldAttachInfo { BookId = bookId, SectionType = "E", RowId = id, FieldName = "RutaKey", FileName = "fiel.key", FileData = files.key });
+            Fiel.Store(files.cer, files.key);
             return files;
         }
 
