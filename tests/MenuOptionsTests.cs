@@ -4,12 +4,18 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Serialization;
 using BuzonTributario.Classes;
 using BuzonTributarioCore.BusinessLayer;
 using BuzonTributarioCore.DataLayer;
 using BuzonTributarioCore.EntityObjects;
 using LORVAVEX.EVRERA.DataAccess;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer;
+using LORVAVEX.EVRERA;
+using LORVAVEX.EVRERA.Classes;
+using LORVAVEX.MINETRA.CoreFoundation.CHK_NET.EntityObjects;
+using LORVAVEX.MINETRA.CoreFoundation.Chk_Net.BusinessLayer;
+using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 using Xunit;
 
 namespace BuzonTributario.Tests
@@ -82,6 +88,27 @@ namespace BuzonTributario.Tests
                 Assert.Equal(0, program.ExitCode);
             }
             Assert.NotNull(new CLS_Indicador_DAL().GetEntityObjectByClave("Declaration_4"));
+        }
+
+        [Fact]
+        public void ProjectIdParameter_RunsTheOptionOnThatProjectsDatabases_FromTheMenuAndFromTheHost()
+        {
+            var project = new CLS_ProjectInfo { Id = 2, PasswordServer = "localhost", PasswordUser = "sa", PasswordPassword = "x", EbookDatabase = "Empresa2", PasswordDatabase = "BTPass", EstuderDatabase = "Empresa2Estuder" };
+            using (var writer = new StreamWriter(Path.Combine(db.Folder, CLS_Project.FileName)))
+                new XmlSerializer(typeof(List<CLS_ProjectInfo>)).Serialize(writer, new List<CLS_ProjectInfo> { project });
+            string empresa2 = new CLS_Project().GetConnectionStringsObject(project).SystemConnectionString, own = db.System;
+            int LogRows(string connection) => Convert.ToInt32(SqlHelper.ExecuteScalar("SELECT COUNT(*) FROM " + new CLS_MAESTRA { ConnectionString = connection }.GetHeaderTableName(CLS_Bitacora_BAL.BookName), connection));
+
+            Run("CHK", "[ProjectId=2]");
+            Assert.Equal(empresa2, GLOBAL.CONFIG.SystemConnectionString);
+            Assert.Equal("", new CLS_MAESTRA { ConnectionString = own }.GetHeaderTableName(CLS_Bitacora_BAL.BookName));
+
+            SqlHelper.ExecuteNonQuery(CLS_USUARIO.Table + "; INSERT INTO dbtabpass VALUES ('admin', 'secreto', 'Administrador', 'ADM', 'admin@example.com')", GLOBAL.CONFIG.PassConnectionString);
+            GLOBAL.CONFIG = null;
+            var exec = new CLS_Execute();
+            exec.ExecuteOption("BTC", "admin secreto BTC 1 [ProjectId=2]", db.Folder);
+            Assert.Equal("SyncComunicados: No se tiene configurado la fiel", exec.ErrorMessage);
+            Assert.Equal(1, LogRows(empresa2));
         }
     }
 }

@@ -250,7 +250,50 @@ public class CLS_Execute
                     return;
                 }
 
-                BuzonTributarioCore.BusinessLayer.Funciones.CLS_Function.SelectProject(_project);
+                GLOBAL.CONFIG.DbEstuder = _project.EstuderDatabase;
+                GLOBAL.CONFIG.DbPass = _project.PasswordDatabase;
+                GLOBAL.CONFIG.DbSystem = _project.EbookDatabase;
+                GLOBAL.CONFIG.Password = _project.PasswordPassword;
+                GLOBAL.CONFIG.ProjectName = _project.ConfigurationName;
+                GLOBAL.CONFIG.Server = _project.PasswordServer;
+                GLOBAL.CONFIG.Username = _project.PasswordUser;
+                GLOBAL.CONFIG.LicenseCode = _project.IdSerial.ToString();
+                GLOBAL.CONFIG.ProjectCode = _project.Id.ToString();
+                GLOBAL.CONFIG.LicenseObjectId = _project.LicenseObjectId;
+                GLOBAL.CONFIG.LicenseSerial = _project.LicenseSerial;
+
+                // With a user name, the connection strings use SQL login credentials. With an
+                // empty user name, they use Windows integrated security against the same server.
+                if (!String.IsNullOrEmpty(GLOBAL.CONFIG.Username))
+                {
+                    GLOBAL.CONFIG.SystemConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}",
+                                                                                GLOBAL.CONFIG.Server.ToString().Trim(),
+                                                                                GLOBAL.CONFIG.Username.ToString().Trim(),
+                                                                                GLOBAL.CONFIG.Password.ToString().Trim(),
+                                                                                GLOBAL.CONFIG.DbSystem.ToString().Trim());
+
+                    GLOBAL.CONFIG.PassConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}",
+                                                                                GLOBAL.CONFIG.Server.ToString().Trim(),
+                                                                                GLOBAL.CONFIG.Username.ToString().Trim(),
+                                                                                GLOBAL.CONFIG.Password.ToString().Trim(),
+                                                                                GLOBAL.CONFIG.DbPass.ToString().Trim());
+
+                    GLOBAL.CONFIG.EstuderConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}",
+                                                                                GLOBAL.CONFIG.Server.ToString().Trim(),
+                                                                                GLOBAL.CONFIG.Username.ToString().Trim(),
+                                                                                GLOBAL.CONFIG.Password.ToString().Trim(),
+                                                                                GLOBAL.CONFIG.DbEstuder.ToString().Trim());
+                }
+                else
+                {
+                    GLOBAL.CONFIG.SystemConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", GLOBAL.CONFIG.DbSystem.ToString().Trim(), GLOBAL.CONFIG.Server.ToString().Trim());
+                    GLOBAL.CONFIG.PassConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", GLOBAL.CONFIG.DbPass.ToString().Trim(), GLOBAL.CONFIG.Server.ToString().Trim());
+                    GLOBAL.CONFIG.EstuderConnectionString = string.Format("Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", GLOBAL.CONFIG.DbEstuder.ToString().Trim(), GLOBAL.CONFIG.Server.ToString().Trim());
+                }
+
+                GLOBAL.CONFIG.CONN_STRING_SIST = GLOBAL.CONFIG.EstuderConnectionString;
+                GLOBAL.CONFIG.CONN_STRING_PASS = GLOBAL.CONFIG.PassConnectionString;
+                GLOBAL.CONFIG.CONN_STRING_BOOK = GLOBAL.CONFIG.SystemConnectionString;
                 GLOBAL.CONFIG.CLAVE_SISTEMA = "Buzón Tributario";
 
                 // A failed connection to the switched project throws, and ExecuteOption turns that

@@ -667,7 +667,38 @@ namespace BuzonTributario.Classes
                     // connection.
                     if (Project == null) return;
 
-                    BuzonTributarioCore.BusinessLayer.Funciones.CLS_Function.SelectProject(Project);
+                    CONFIG.DbEstuder = Project.EstuderDatabase;
+                    CONFIG.DbPass = Project.PasswordDatabase;
+                    CONFIG.DbSystem = Project.EbookDatabase;
+                    CONFIG.Password = Project.PasswordPassword;
+                    CONFIG.ProjectName = Project.ConfigurationName;
+                    CONFIG.Server = Project.PasswordServer;
+                    CONFIG.Username = Project.PasswordUser;
+                    CONFIG.LicenseCode = Project.IdSerial.ToString();
+                    CONFIG.ProjectCode = Project.Id.ToString();
+                    CONFIG.LicenseObjectId = Project.LicenseObjectId;
+                    CONFIG.LicenseSerial = Project.LicenseSerial;
+
+                    // A non-empty user name selects SQL authentication. An empty one builds
+                    // Windows integrated-security strings against the same server.
+                    if (!String.IsNullOrEmpty(CONFIG.Username))
+                    {
+                        CONFIG.SystemConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}", CONFIG.Server.ToString().Trim(), CONFIG.Username.ToString().Trim(), CONFIG.Password.ToString().Trim(), CONFIG.DbSystem.ToString().Trim());
+                        CONFIG.PassConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}", CONFIG.Server.ToString().Trim(), CONFIG.Username.ToString().Trim(), CONFIG.Password.ToString().Trim(), CONFIG.DbPass.ToString().Trim());
+                        CONFIG.EstuderConnectionString = string.Format("server={0};uid={1};pwd={2};database={3}", CONFIG.Server.ToString().Trim(), CONFIG.Username.ToString().Trim(), CONFIG.Password.ToString().Trim(), CONFIG.DbEstuder.ToString().Trim());
+                    }
+                    else
+                    {
+                        CONFIG.SystemConnectionString = string.Format(@"Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", CONFIG.DbSystem.ToString().Trim(), CONFIG.Server.ToString().Trim());
+                        CONFIG.PassConnectionString = string.Format(@"Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", CONFIG.DbPass.ToString().Trim(), CONFIG.Server.ToString().Trim());
+                        CONFIG.EstuderConnectionString = string.Format(@"Persist Security Info=False; Integrated Security=True; Initial Catalog={0}; Server={1}", CONFIG.DbEstuder.ToString().Trim(), CONFIG.Server.ToString().Trim());
+                    }
+
+                    // Mapping: CONN_STRING_SIST receives the Estuder database, CONN_STRING_PASS
+                    // the Pass database, and CONN_STRING_BOOK the System database.
+                    CONFIG.CONN_STRING_SIST = CONFIG.EstuderConnectionString;
+                    CONFIG.CONN_STRING_PASS = CONFIG.PassConnectionString;
+                    CONFIG.CONN_STRING_BOOK = CONFIG.SystemConnectionString;
                     CONFIG.CLAVE_SISTEMA = BuzonTributario.Properties.Resources.ProgramName;
 
                     // Only the System connection is tested. If it fails, the process ends with

@@ -235,9 +235,8 @@ namespace BuzonTributarioCore.Classes
                     throw new Exception("El certificado no es válido, se requiere un archivo *.key");
                 }
 
-                X509Certificate2 cert = new X509Certificate2();
                 byte[] certBits = ReadFile(FielConfig.RutaCertificado);
-                cert.Import(certBits);
+                X509Certificate2 cert = new X509Certificate2(certBits);
 
                 string serial = cert.SerialNumber;
                 string serialHex = System.Text.Encoding.ASCII.GetString(cert.GetSerialNumber());

@@ -236,9 +236,8 @@ namespace BuzonTributarioCore.Classes
                 if (Path.GetExtension(FielConfig.RutaKey).ToString().ToUpper() != ".KEY")
                     throw new Exception("El certificado no es válido, se requiere un archivo *.key");
 
-                X509Certificate2 x509Certificado = new X509Certificate2();
                 byte[] bCertificate = ReadFile(FielConfig.RutaCertificado);
-                x509Certificado.Import(bCertificate);
+                X509Certificate2 x509Certificado = new X509Certificate2(bCertificate);
 
                 // The serial bytes are read as ASCII text and the characters are reversed, because
                 // GetSerialNumber returns the bytes least significant first. For example, bytes

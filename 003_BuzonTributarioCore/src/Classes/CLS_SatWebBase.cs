@@ -147,9 +147,8 @@ namespace BuzonTributarioCore.Classes
                 if (Path.GetExtension(FielConfig.RutaKey).ToString().ToUpper() != ".KEY")
                     throw new Exception("El certificado no es válido, se requiere un archivo *.key");
                 
-                X509Certificate2 x509 = new X509Certificate2();
                 var binCert = ReadFile(FielConfig.RutaCertificado);
-                x509.Import(binCert);
+                X509Certificate2 x509 = new X509Certificate2(binCert);
 
                 var vSerNum = x509.SerialNumber;
                 // The serial bytes are read as ASCII characters and then reversed in the loop

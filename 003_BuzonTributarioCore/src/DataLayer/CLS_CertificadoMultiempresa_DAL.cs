@@ -46,7 +46,7 @@ namespace BuzonTributarioCore.DataLayer
             {
                 if (string.IsNullOrEmpty(headerTableName))
                     throw new Exception(string.Format("No se encontró el book [{0}]", BookName));
-                DataTable dt = SqlHelper.ExecuteDatatable(String.Format("Select * FROM {0} WHERE NUM_DOC = {1};", headerTableName, Id), ConnectionString);
+                DataTable dt = SqlHelper.ExecuteDatatable(String.Format("Select * FROM {0} WHERE NUM_DOC = @Id;", headerTableName), new Hashtable { { "@Id", Id } }, ConnectionString, 0);
                 return dt != null && dt.Rows.Count > 0 ? GetEntityObject(dt.Rows[0]) : null;
             }
             catch (Exception ex)
@@ -196,7 +196,7 @@ namespace BuzonTributarioCore.DataLayer
             {
                 // Logical delete: NUM_DOC is negated, so every read filtering NUM_DOC > 0 stops seeing
                 // the row. Returns the rows changed, 0 when no row has that Id.
-                return Convert.ToInt32(SqlHelper.ExecuteScalar(String.Format("UPDATE {0} SET NUM_DOC = (NUM_DOC * -1) WHERE NUM_DOC = {1}; SELECT @@RowCount", headerTableName, Id), ConnectionString));
+                return Convert.ToInt32(SqlHelper.ExecuteScalar(String.Format("UPDATE {0} SET NUM_DOC = (NUM_DOC * -1) WHERE NUM_DOC = @Id; SELECT @@RowCount", headerTableName), new Hashtable { { "@Id", Id } }, ConnectionString));
             }
             catch (Exception ex)
             {
@@ -224,7 +224,7 @@ namespace BuzonTributarioCore.DataLayer
         {
             try
             {
-                return GetReportScript("SELLO");
+                return GetReportScript("Tipo LIKE '%SELLO%'");
             }
             catch (Exception ex)
             {
@@ -239,14 +239,17 @@ namespace BuzonTributarioCore.DataLayer
         {
             try
             {
-                return GetReportScript("FIEL");
+                return GetReportScript("Tipo LIKE '%FIEL%'");
             }
             catch (Exception ex)
             {
                 throw new Exception("GetFielsMultiempresaReportScript: " + ex.Message);
             }
         }
-        private string GetReportScript(string tipo)
+        /// <summary>
+        /// A stored report runs as plain text, with no parameters: each report writes its type condition into the statement.
+        /// </summary>
+        private string GetReportScript(string tipoCondition)
         {
             if (string.IsNullOrEmpty(headerTableName))
                 throw new Exception(string.Format("No se encontró el book [{0}]", BookName));
@@ -254,7 +257,7 @@ namespace BuzonTributarioCore.DataLayer
             QueryText.AppendFormat("SELECT CAST(IdProject AS NVARCHAR(50)) [ID PROYECTO], Project [PROYECTO], RFC, RazonSocial [RAZON SOCIAL], \n");
             QueryText.AppendFormat("NumeroSerie [NUMERO DE SERIE], Tipo [TIPO], Estado [ESTADO], FechaInicial [FECHA INICIAL], FechaFinal [FECHA FINAL], Observaciones [OBSERVACIONES] \n");
             QueryText.AppendFormat("FROM {0} \n", headerTableName);
-            QueryText.AppendFormat("WHERE NUM_DOC > 0 AND (Tipo LIKE '%{0}%' OR ISNULL(Tipo, '') = '') \n", tipo);
+            QueryText.AppendFormat("WHERE NUM_DOC > 0 AND ({0} OR ISNULL(Tipo, '') = '') \n", tipoCondition);
             QueryText.AppendFormat("ORDER BY Project, FechaFinal DESC;");
             return QueryText.ToString();
         }

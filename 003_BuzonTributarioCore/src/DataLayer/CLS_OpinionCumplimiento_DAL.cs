@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using BuzonTributarioCore.EntityObjects;
@@ -82,7 +83,7 @@ namespace BuzonTributarioCore.DataLayer
                 if (string.IsNullOrEmpty(headerTableName))
                     throw new Exception($"No se encontró el book [{BookName}]");
 
-                var dt = SqlHelper.ExecuteDatatable($"SELECT * FROM {headerTableName} WHERE NUM_DOC = {Id} AND NUM_DOC > 0;", ConnectionString);
+                var dt = SqlHelper.ExecuteDatatable($"SELECT * FROM {headerTableName} WHERE NUM_DOC = @Id AND NUM_DOC > 0;", new Hashtable { { "@Id", Id } }, ConnectionString, 0);
 
                 return dt != null && dt.Rows.Count > 0 ? GetEntityObject(dt.Rows[0]) : null;
             }

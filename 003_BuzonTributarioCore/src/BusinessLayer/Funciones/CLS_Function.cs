@@ -6,7 +6,7 @@ using LORVAVEX.MINETRA.CoreFoundation.Chk_Net.BusinessLayer;
 namespace BuzonTributarioCore.BusinessLayer.Funciones
 {
     /// <summary>
-    /// Helpers of the multi-project jobs: the projects of project.sys and the switch of the session to one of them.
+    /// Helpers of the semáforo jobs: the projects of project.sys and the switch of the session's books to one of them.
     /// </summary>
     public class CLS_Function
     {
@@ -26,49 +26,21 @@ namespace BuzonTributarioCore.BusinessLayer.Funciones
         }
 
         /// <summary>
-        /// Switches GLOBAL.CONFIG to the project and returns its system connection string.
+        /// Points the session's books (GLOBAL.CONFIG's system connection) at the project and returns that connection string.
         /// </summary>
         public string NewConnectionString(int projectId)
         {
             try
             {
                 var project = GetProject(projectId) ?? throw new Exception($"No existe el proyecto {projectId} en project.sys.");
-                SelectProject(project);
+                GLOBAL.CONFIG.SystemConnectionString = new CLS_Project().GetConnectionStringsObject(project).SystemConnectionString;
+                GLOBAL.CONFIG.CONN_STRING_BOOK = GLOBAL.CONFIG.SystemConnectionString;
                 return GLOBAL.CONFIG.SystemConnectionString;
             }
             catch (Exception ex)
             {
                 throw new Exception("NewConnectionString: " + ex.Message);
             }
-        }
-
-        /// <summary>
-        /// Points GLOBAL.CONFIG (databases, credentials, license and connection strings) at the project.
-        /// </summary>
-        public static void SelectProject(CLS_ProjectInfo project)
-        {
-            var config = GLOBAL.CONFIG;
-            config.DbEstuder = project.EstuderDatabase;
-            config.DbPass = project.PasswordDatabase;
-            config.DbSystem = project.EbookDatabase;
-            config.Password = project.PasswordPassword;
-            config.ProjectName = project.ConfigurationName;
-            config.Server = project.PasswordServer;
-            config.Username = project.PasswordUser;
-            config.LicenseCode = project.IdSerial.ToString();
-            config.ProjectCode = project.Id.ToString();
-            config.LicenseObjectId = project.LicenseObjectId;
-            config.LicenseSerial = project.LicenseSerial;
-
-            // The framework builds them: SQL authentication with a user name, Windows integrated security without one.
-            var connectionStrings = new CLS_Project().GetConnectionStringsObject(project);
-            config.SystemConnectionString = connectionStrings.SystemConnectionString;
-            config.PassConnectionString = connectionStrings.PassConnectionString;
-            config.EstuderConnectionString = connectionStrings.EstuderConnectionString;
-            // CONN_STRING_SIST is the Estuder database, CONN_STRING_BOOK the System one.
-            config.CONN_STRING_SIST = config.EstuderConnectionString;
-            config.CONN_STRING_PASS = config.PassConnectionString;
-            config.CONN_STRING_BOOK = config.SystemConnectionString;
         }
     }
 }
