@@ -14,22 +14,11 @@ namespace BuzonTributario.Tests
 
         public void Dispose() => db.Dispose();
 
-        private class Books : CLS_AssemblyStructure
-        {
-            private readonly List<CLS_BookStructure> books;
-            public Books(params CLS_BookStructure[] books) => this.books = books.ToList();
-            public override string GetAssemblyName() => "Pruebas";
-            public override string GetAssemblyDescription() => "";
-            public override System.Drawing.Image GetAssemblyIcon() => null;
-            public override string GetAssemblyUrl() => "";
-            public override List<CLS_BookStructure> GetDefaultBookStruct() => books;
-        }
-
         [Fact]
         public void CalculateTaxes_SumsTheStoredObligationsOfEachDeclarationByTax()
         {
-            new Books(new CLS_Declaracion_BAL().GetBookStructure("Pruebas"), new CLS_DeclaracionObligacion_BAL().GetBookStructure("Pruebas"),
-                new CLS_TramiteDevolucionCompensacion_BAL().GetBookStructure("Pruebas")).ExecuteAssemblyBookStructure();
+            new BalBooks(new CLS_Declaracion_BAL().GetBookStructure("BuzonTributario"), new CLS_DeclaracionObligacion_BAL().GetBookStructure("BuzonTributario"),
+                new CLS_TramiteDevolucionCompensacion_BAL().GetBookStructure("BuzonTributario"));
             var declaraciones = new CLS_Declaracion_BAL();
             declaraciones.Save(new CLS_Declaracion_Info { Ejercicio = 2024, Periodo = "Enero", NoOperacion = 9000000001L, FechaPresentacion = new DateTime(2024, 2, 17) });
             declaraciones.Save(new CLS_Declaracion_Info { Ejercicio = 2024, Periodo = "Febrero", NoOperacion = 9000000002L, FechaPresentacion = new DateTime(2024, 3, 17) });

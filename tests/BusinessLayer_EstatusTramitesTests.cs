@@ -18,24 +18,13 @@ namespace BuzonTributario.Tests
 
         public void Dispose() => db.Dispose();
 
-        private class Books : CLS_AssemblyStructure
-        {
-            private readonly List<CLS_BookStructure> books;
-            public Books(params CLS_BookStructure[] books) => this.books = books.ToList();
-            public override string GetAssemblyName() => "Pruebas";
-            public override string GetAssemblyDescription() => "";
-            public override System.Drawing.Image GetAssemblyIcon() => null;
-            public override string GetAssemblyUrl() => "";
-            public override List<CLS_BookStructure> GetDefaultBookStruct() => books;
-        }
-
         private DataTable Catalog() => SqlHelper.ExecuteDatatable(
             $"SELECT Clave, Nombre FROM {new CLS_MAESTRA { ConnectionString = db.System }.GetHeaderTableName(CLS_EstatusTramites_BAL.BookName)} WHERE NUM_DOC > 0 ORDER BY NUM_DOC", db.System);
 
         [Fact]
         public void FillDefaultDatabaseAndInsertIfNotExists_NeverDuplicateAStatus()
         {
-            new Books(new CLS_EstatusTramites_BAL().GetBookStructure("Pruebas")).ExecuteAssemblyBookStructure();
+            new BalBooks(new CLS_EstatusTramites_BAL().GetBookStructure("BuzonTributario"));
             var estatus = new CLS_EstatusTramites_BAL();
 
             estatus.FillDefaultDatabase();
@@ -56,7 +45,7 @@ namespace BuzonTributario.Tests
         [Fact]
         public void TramiteStatusChange_RecordsThePreviousStatusFromTheCatalog()
         {
-            new Books(new CLS_EstatusTramites_BAL().GetBookStructure("Pruebas"), new CLS_TramiteDevolucionCompensacion_BAL().GetBookStructure("Pruebas")).ExecuteAssemblyBookStructure();
+            new BalBooks(new CLS_EstatusTramites_BAL().GetBookStructure("BuzonTributario"), new CLS_TramiteDevolucionCompensacion_BAL().GetBookStructure("BuzonTributario"));
             new CLS_EstatusTramites_BAL().FillDefaultDatabase();
             var tramites = new CLS_TramiteDevolucionCompensacion_BAL();
             var tramite = new CLS_TramiteDevolucionCompensacion_Info { NumeroControl = "DC2024-1", Estatus = "En Revisión", FechaPresentacion = new DateTime(2024, 5, 2) };

@@ -18,23 +18,12 @@ namespace BuzonTributario.Tests
 
         public void Dispose() => db.Dispose();
 
-        private class Books : CLS_AssemblyStructure
-        {
-            private readonly List<CLS_BookStructure> books;
-            public Books(params CLS_BookStructure[] books) => this.books = books.ToList();
-            public override string GetAssemblyName() => "Pruebas";
-            public override string GetAssemblyDescription() => "";
-            public override System.Drawing.Image GetAssemblyIcon() => null;
-            public override string GetAssemblyUrl() => "";
-            public override List<CLS_BookStructure> GetDefaultBookStruct() => books;
-        }
-
         [Fact]
         public void UpdateIndicators_StoresEveryKpiOnceByClaveWithItsState()
         {
-            new Books(new CLS_Comunicado_BAL().GetBookStructure("Pruebas"), new CLS_Declaracion_BAL().GetBookStructure("Pruebas"), new CLS_DeclaracionObligacion_BAL().GetBookStructure("Pruebas"),
-                new CLS_TramiteDevolucionCompensacion_BAL().GetBookStructure("Pruebas"), new CLS_Bitacora_BAL().GetBookStructure("Pruebas"),
-                new CLS_Indicador_BAL().GetBookStructure("Pruebas")).ExecuteAssemblyBookStructure();
+            new BalBooks(new CLS_Comunicado_BAL().GetBookStructure("BuzonTributario"), new CLS_Declaracion_BAL().GetBookStructure("BuzonTributario"), new CLS_DeclaracionObligacion_BAL().GetBookStructure("BuzonTributario"),
+                new CLS_TramiteDevolucionCompensacion_BAL().GetBookStructure("BuzonTributario"), new CLS_Bitacora_BAL().GetBookStructure("BuzonTributario"),
+                new CLS_Indicador_BAL().GetBookStructure("BuzonTributario"));
             var comunicados = new CLS_Comunicado_BAL();
             foreach (string folio in new[] { "F-1", "F-2" })
                 comunicados.Save(new CLS_Comunicado_Info { FechaRecuperacion = DateTime.Now, FolioSAT = folio, Prioridad = CLS_Comunicado_Info.Priority.Alta });
@@ -70,7 +59,7 @@ namespace BuzonTributario.Tests
         [Fact]
         public void DashboardIndicadores_ReadsTheIndicatorsBookThroughReportIndicadores()
         {
-            new Books(new CLS_Indicador_BAL().GetBookStructure("Pruebas")).ExecuteAssemblyBookStructure();
+            new BalBooks(new CLS_Indicador_BAL().GetBookStructure("BuzonTributario"));
             new CLS_Indicador_DAL().Insert(new CLS_Indicador_Info { Clave = "K_0", Seccion = "S", Nombre = "N", Ok = true, UltimaVerificacion = DateTime.Now });
 
             int id = new CLS_Indicador_BAL().GetOrCreateDashboardIndicadores();

@@ -14,22 +14,11 @@ namespace BuzonTributario.Tests
 
         public void Dispose() => db.Dispose();
 
-        private class Books : CLS_AssemblyStructure
-        {
-            private readonly List<CLS_BookStructure> books;
-            public Books(params CLS_BookStructure[] books) => this.books = books.ToList();
-            public override string GetAssemblyName() => "Pruebas";
-            public override string GetAssemblyDescription() => "";
-            public override System.Drawing.Image GetAssemblyIcon() => null;
-            public override string GetAssemblyUrl() => "";
-            public override List<CLS_BookStructure> GetDefaultBookStruct() => books;
-        }
-
         /// <summary>The pattern the four tax-profile books share (regime shown): find by name and entry date, or null.</summary>
         [Fact]
         public void RegimenFinder_ReturnsNullUntilTheRegimeOfThatEntryDateIsStored()
         {
-            new Books(new CLS_Regimen_BAL().GetBookStructure("Pruebas")).ExecuteAssemblyBookStructure();
+            new BalBooks(new CLS_Regimen_BAL().GetBookStructure("BuzonTributario"));
             var regimenes = new CLS_Regimen_BAL();
             const string general = "Régimen General de Ley Personas Morales";
 

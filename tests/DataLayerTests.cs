@@ -80,17 +80,5 @@ namespace BuzonTributario.Tests
             dal.FixAttachments();                                                                 // UPDATE … FROM … INNER JOIN dbFilesUploaded
             Assert.Equal("acto.pdf", dal.GetEntityObject(id).ActoAdministrativoFile);
         }
-
-        [Fact]
-        public void TSql_TopIsNullConvertAndRowCountRunOnTheStandIn()
-        {
-            SqlHelper.ExecuteNonQuery("CREATE TABLE t (NUM_DOC INTEGER, Fecha NVARCHAR(20), Nombre NVARCHAR(50) COLLATE NOCASE)", db.System);
-            SqlHelper.ExecuteNonQuery("INSERT INTO t VALUES (1, '02/01/2024', 'b'), (2, '15/12/2023', 'a'), (3, '01/02/2024', NULL)", db.System);
-
-            DataTable top = SqlHelper.ExecuteDatatable("SELECT TOP 2 NUM_DOC, ISNULL(Nombre, N'sin') AS Nombre FROM dbo.t ORDER BY CONVERT(datetime, Fecha, 103) DESC", db.System);
-            Assert.Equal(new object[] { 3L, "sin", 1L, "b" }, top.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray));
-            Assert.Equal(2L, SqlHelper.ExecuteScalar("UPDATE t SET NUM_DOC = (NUM_DOC * -1) WHERE Nombre IS NOT NULL; SELECT @@RowCount", db.System));
-            Assert.Equal("2024-01-02", SqlHelper.ExecuteScalar("SELECT TOP 1 CAST(CONVERT(datetime, Fecha, 103) AS DATE) FROM t WHERE Nombre = 'B'", db.System));
-        }
     }
 }

@@ -8,7 +8,8 @@ namespace BuzonTributario.Tests
 {
     /// <summary>
     /// Answers the message boxes the code shows while it is in use (Mono's MessageBox is a form of its own), keeping
-    /// their texts: the answer function gets each text and gives the button pressed.
+    /// their texts: the answer function gets each text and gives the button pressed. The fill action gets, once, each
+    /// other window the code shows modally, which is then closed.
     /// </summary>
     internal sealed class Dialogs : IDisposable
     {
@@ -16,7 +17,9 @@ namespace BuzonTributario.Tests
 
         public List<string> Texts { get; } = new List<string>();
 
-        public Dialogs(Func<string, DialogResult> answer = null)
+        private readonly HashSet<Form> filled = new HashSet<Form>();
+
+        public Dialogs(Func<string, DialogResult> answer = null, Action<Form> fill = null)
         {
             timer.Tick += (s, e) =>
             {
@@ -27,6 +30,9 @@ namespace BuzonTributario.Tests
                     box.DialogResult = answer?.Invoke(text) ?? DialogResult.OK;
                     box.Close();
                 }
+                if (fill != null)
+                    foreach (Form window in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !f.GetType().FullName.StartsWith("System.Windows.Forms.")).ToList())
+                        if (filled.Add(window)) { fill(window); window.Close(); }
             };
             timer.Start();
         }

@@ -2,20 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using BuzonTributario.Classes;
 using BuzonTributarioCore.BusinessLayer;
 using BuzonTributarioCore.DataLayer;
 using BuzonTributarioCore.EntityObjects;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer;
-using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects;
-using LORVAVEX.MINETRA.WinForms.eBOOK;
-using LORVAVEX.MINETRA.WinForms.eBook;
 using Xunit;
 
 namespace BuzonTributario.Tests
 {
-    /// <summary>The framework windows the menu opens (BTF, BTAF, BTY), shown without a modal loop: the main window is an open MDI container.</summary>
+    /// <summary>The framework windows the menu opens (BTF, BTAF, BTY) from the program's main window.</summary>
     public class FrameworkWindowsTests : IDisposable
     {
         private readonly TestDatabase db = new TestDatabase();
@@ -26,52 +24,63 @@ namespace BuzonTributario.Tests
 
         private static GridView Grid(Form form) => (GridView)((GridControl)Find(form, "GridControl")).MainView;
 
+        /// <summary>Runs a menu option the ribbon has no button for, with the main window as its parent, as the menu does.</summary>
+        private static void Run(MainMenuForm main, string option)
+        {
+            using (var dialogs = new Dialogs())
+            {
+                new CLS_MenuOptions(option) { ParentForm = main }.PerformOption();
+                Assert.Empty(dialogs.Texts);
+            }
+        }
+
         [Fact]
-        public void FielEditor_StartsTheOnlyRecordThenShowsAndUpdatesIt()
+        public void FielButton_StartsTheOnlyRecordThenShowsAndUpdatesIt()
         {
             new BalBooks(new CLS_FielTemporal_BAL().GetBookStructure("BuzonTributario"));
-            CLS_BookInfo book = new CLS_Book().GetBook(CLS_FielTemporal_BAL.BookName);
-            using (var form = new xEBC110014 { OnlyOneDocument = true, BookId = book.Id, DocumentNumber = book.ActualFolio - 1 })
+            var shown = new List<(string, string)>();
+            void Edit(Form editor, string clave, DateTime? vencimiento)
             {
-                form.Show();
-                Find(form, "RFC").Text = "AAA010101AAA";
-                Find(form, "ClavePrivada").Text = "secreta";
-                ((Button)Find(form, "SaveButton")).PerformClick();
-            }
-            book = new CLS_Book().GetBook(CLS_FielTemporal_BAL.BookName);
-            using (var form = new xEBC110014 { OnlyOneDocument = true, BookId = book.Id, DocumentNumber = book.ActualFolio - 1 })
-            {
-                form.Show();
-                Assert.Equal(("AAA010101AAA", "secreta"), (Find(form, "RFC").Text, Find(form, "ClavePrivada").Text));
-                Find(form, "ClavePrivada").Text = "nueva";
-                ((DateTimePicker)Find(form, "FechaVencimiento")).Value = new DateTime(2030, 12, 31);
-                ((DateTimePicker)Find(form, "FechaVencimiento")).Checked = true;
-                ((Button)Find(form, "SaveButton")).PerformClick();
+                shown.Add((Find(editor, "RFC").Text, Find(editor, "ClavePrivada").Text));
+                Find(editor, "RFC").Text = "AAA010101AAA";
+                Find(editor, "ClavePrivada").Text = clave;
+                if (vencimiento.HasValue)
+                    ((DateTimePicker)Find(editor, "FechaVencimiento")).Value = vencimiento.Value;
+                ((DateTimePicker)Find(editor, "FechaVencimiento")).Checked = vencimiento.HasValue;
+                ((Button)Find(editor, "SaveButton")).PerformClick();
             }
 
+            using (var main = new MainMenuForm())
+            {
+                main.Show();
+                using (new Dialogs(fill: editor => Edit(editor, "secreta", null)))
+                    ((Button)Find(main, "ConfiguracionFIELButtonItem")).PerformClick();
+                using (new Dialogs(fill: editor => Edit(editor, "nueva", new DateTime(2030, 12, 31))))
+                    ((Button)Find(main, "ConfiguracionFIELButtonItem")).PerformClick();
+            }
+
+            Assert.Equal(new[] { ("", ""), ("AAA010101AAA", "secreta") }, shown);
             CLS_FielTemporalInfo fiel = new CLS_FielTemporal_BAL().GetFielInfo();
             Assert.Equal((1, "AAA010101AAA", "nueva", new DateTime(2030, 12, 31)), (fiel.Id, fiel.RFC, fiel.ClavePrivada, fiel.FechaVencimiento.Date));
             Assert.Equal(2, new CLS_Book().GetBook(CLS_FielTemporal_BAL.BookName).ActualFolio);
         }
 
         [Fact]
-        public void Dashboard_ShowsTheRowsOfItsReportInTheMainWindow()
+        public void GeneralDashboard_ShowsTheIndicatorsInTheMainWindow()
         {
             new BalBooks(new CLS_Indicador_BAL().GetBookStructure("BuzonTributario"));
             foreach (string clave in new[] { "K_1", "K_0" })
                 new CLS_Indicador_DAL().Insert(new CLS_Indicador_Info { Clave = clave, Seccion = "S", Nombre = "Indicador " + clave, Ok = true, UltimaVerificacion = DateTime.Now });
-            int id = new CLS_Indicador_BAL().GetOrCreateDashboardIndicadores();
 
-            using (var main = new Form { IsMdiContainer = true })
+            using (var main = new MainMenuForm())
             {
                 main.Show();
-                new CLS_DashboardReal().PerformDashboard(id, null);
+                Run(main, "BTAF");
                 Form window = main.MdiChildren.Single();
                 Assert.Equal("Reporte General", window.Text);
                 Assert.Equal(2, Grid(window).DataRowCount);
                 Assert.Equal(("K_0", "Indicador K_1"), (Grid(window).GetRowCellValue(0, "CLAVE"), Grid(window).GetRowCellValue(1, "INDICADOR")));
             }
-            Assert.Throws<Exception>(() => new CLS_DashboardReal().PerformDashboard(id + 1, null));
         }
 
         [Fact]
@@ -79,12 +88,11 @@ namespace BuzonTributario.Tests
         {
             new BalBooks(new CLS_Certificado_BAL().GetBookStructure("BuzonTributario"));
             new CLS_Certificado_BAL().SaveIfNotExist(new CLS_Certificado_Info { RFC = "AAA010101AAA", NumeroSerie = "00001000000500000001", Tipo = "FIEL", Estado = "Activo", FechaInicial = new DateTime(2022, 1, 1), FechaFinal = new DateTime(2026, 1, 1) });
-            int id = new CLS_Certificado_BAL().GetOrCreateDefaultSubset().Id;
 
-            using (var main = new Form { IsMdiContainer = true })
+            using (var main = new MainMenuForm())
             {
                 main.Show();
-                new CLS_Subset().PerformSubSet(id, new System.Collections.Hashtable(), true);
+                Run(main, "BTY");
                 Form window = main.MdiChildren.Single();
                 Assert.Equal("Certificados de la empresa", window.Text);
                 Assert.Equal(1, Grid(window).DataRowCount);

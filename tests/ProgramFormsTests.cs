@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using BuzonTributarioCore.BusinessLayer;
@@ -112,20 +113,29 @@ namespace BuzonTributario.Tests
         }
 
         [Fact]
-        public void NoteEditor_SavesTheEditedNoteOfTheDeclaration()
+        public void ObservacionesButton_SavesTheEditedNoteOfTheFocusedDeclaration()
         {
-            new BalBooks(new CLS_Declaracion_BAL().GetBookStructure("BuzonTributario"), new CLS_DeclaracionObligacion_BAL().GetBookStructure("BuzonTributario"));
-            int id = new CLS_Declaracion_BAL().Save(new CLS_Declaracion_Info { Ejercicio = 2024, Periodo = "Enero", NoOperacion = 9000000001L, Observaciones = "Pendiente" });
+            (Form form, string grid, _, _, _) = Arrange("DeclaracionesForm");
+            var shown = new List<string>();
+            void Edit(Form editor)
+            {
+                shown.Add(Find(editor, "NotaTextBox").Text);
+                Find(editor, "NotaTextBox").Text = "Pagada el 17/03";
+                ((Button)Find(editor, "GuardarButton")).PerformClick();
+            }
 
-            using (new Dialogs())
-            using (var form = new NoteEditForm { DeclaracionInfo = new CLS_Declaracion_BAL().GetEntityObject(id) })
+            using (var dialogs = new Dialogs(fill: Edit))
+            using (form)
             {
                 form.Show();
-                Assert.Equal("Pendiente", Find(form, "NotaTextBox").Text);
-                Find(form, "NotaTextBox").Text = "Pagada el 17/02";
-                ((Button)Find(form, "GuardarButton")).PerformClick();
+                ((Button)Find(form, "BuscarButton")).PerformClick();
+                Grid(form, grid);
+                ((Button)Find(form, "ObservacionesBarButtonItem")).PerformClick();
+                Assert.Empty(dialogs.Texts);
             }
-            Assert.Equal("Pagada el 17/02", new CLS_Declaracion_BAL().GetEntityObject(id).Observaciones);
+            Assert.Equal(new[] { "" }, shown);
+            Assert.Equal(new[] { (9000000001L, ""), (9000000002L, "Pagada el 17/03") },
+                new CLS_Declaracion_BAL().GetEntityObjects().Select(d => (d.NoOperacion, d.Observaciones ?? "")).OrderBy(d => d.Item1));
         }
     }
 }
