@@ -206,7 +206,7 @@ namespace BuzonTributario
             // UpdateDateEmailColumn
             // 
             this.UpdateDateEmailColumn.Caption = "Fecha actualización email";
-            this.UpdateDateEmailColumn.DisplayFormat.FormatString = "dd/MM/yyyy hh:mm:ss";
+            this.UpdateDateEmailColumn.DisplayFormat.FormatString = "dd/MM/yyyy HH:mm:ss";
             this.UpdateDateEmailColumn.DisplayFormat.FormatType = DevExpress.Utils.FormatType.DateTime;
             this.UpdateDateEmailColumn.FieldName = "UpdateDateEmail";
             this.UpdateDateEmailColumn.Name = "UpdateDateEmailColumn";
@@ -216,7 +216,7 @@ namespace BuzonTributario
             // UpdateDatePhoneColumn
             // 
             this.UpdateDatePhoneColumn.Caption = "Fecha actualización teléfono";
-            this.UpdateDatePhoneColumn.DisplayFormat.FormatString = "dd/MM/yyyy hh:mm:ss";
+            this.UpdateDatePhoneColumn.DisplayFormat.FormatString = "dd/MM/yyyy HH:mm:ss";
             this.UpdateDatePhoneColumn.DisplayFormat.FormatType = DevExpress.Utils.FormatType.DateTime;
             this.UpdateDatePhoneColumn.FieldName = "UpdateDatePhone";
             this.UpdateDatePhoneColumn.Name = "UpdateDatePhoneColumn";
@@ -242,7 +242,7 @@ namespace BuzonTributario
             // ValidationDateColumn
             // 
             this.ValidationDateColumn.Caption = "Fecha validación";
-            this.ValidationDateColumn.DisplayFormat.FormatString = "dd/MM/yyyy hh:mm:ss";
+            this.ValidationDateColumn.DisplayFormat.FormatString = "dd/MM/yyyy HH:mm:ss";
             this.ValidationDateColumn.DisplayFormat.FormatType = DevExpress.Utils.FormatType.DateTime;
             this.ValidationDateColumn.FieldName = "ValidationDate";
             this.ValidationDateColumn.Name = "ValidationDateColumn";

@@ -532,7 +532,7 @@ namespace BuzonTributario
             // FechaPresentacionColumn
             // 
             this.FechaPresentacionColumn.Caption = "Fecha de presentación";
-            this.FechaPresentacionColumn.DisplayFormat.FormatString = "dd/MM/yyyy hh:mm:ss";
+            this.FechaPresentacionColumn.DisplayFormat.FormatString = "dd/MM/yyyy HH:mm:ss";
             this.FechaPresentacionColumn.DisplayFormat.FormatType = DevExpress.Utils.FormatType.DateTime;
             this.FechaPresentacionColumn.FieldName = "FechaPresentacion";
             this.FechaPresentacionColumn.Name = "FechaPresentacionColumn";

@@ -1410,7 +1410,7 @@ namespace BuzonTributario
             // FechaPresentacionColumn
             // 
             FechaPresentacionColumn.Caption = "Presentación del tramite de devolución";
-            FechaPresentacionColumn.DisplayFormat.FormatString = "dd/MM/yyyy hh:mm:ss";
+            FechaPresentacionColumn.DisplayFormat.FormatString = "dd/MM/yyyy HH:mm:ss";
             FechaPresentacionColumn.DisplayFormat.FormatType = DevExpress.Utils.FormatType.DateTime;
             FechaPresentacionColumn.FieldName = "FechaPresentacion";
             FechaPresentacionColumn.Name = "FechaPresentacionColumn";
