@@ -73,7 +73,19 @@ namespace BuzonTributario.Dalnolio
             }
             catch (Exception ex)
             {
-                MessageBox.Show(string.Format("xBTP160010_Load: {0}", ex.Message), "Información", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                if (this.IsAuto)
+                {
+                    if (SemaforoDevolucionBAL != null)
+                    {
+                        SemaforoDevolucionBAL.Log(string.Format("{0}: xBTP160010_Load: {1}.", DateTime.Now, ex.Message));
+                    }
+                    // As after a reported error, auto mode closes the form once it is logged.
+                    this.Close();
+                }
+                else
+                {
+                    MessageBox.Show(string.Format("xBTP160010_Load: {0}", ex.Message), "Información", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
             }
         }
 
@@ -168,7 +180,14 @@ namespace BuzonTributario.Dalnolio
             sForm.ShowDialog();
             // Reload after the dialog so a changed connection or project list is used by the next
             // load or sync.
-            LoadConfig();
+            try
+            {
+                LoadConfig();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(string.Format("Conexión: {0}", ex.Message), "Información", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
         }
 
         private void EmpresasbarButtonItem_ItemClick(object sender, ItemClickEventArgs e)
@@ -207,7 +226,7 @@ namespace BuzonTributario.Dalnolio
             }
             catch (Exception e)
             {
-                // The message is prefixed and rethrown; Load catches it and shows it in a dialog.
+                // The message is prefixed and rethrown; the caller catches it and reports it.
                 throw new Exception("LoadConfig: " + e.Message);
             }
         }
