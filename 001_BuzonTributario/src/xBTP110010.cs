@@ -1107,7 +1107,7 @@ namespace BuzonTributario
             // FechaRecuperacionGridColumn
             // 
             this.FechaRecuperacionGridColumn.Caption = "Fecha de recuperación";
-            this.FechaRecuperacionGridColumn.DisplayFormat.FormatString = "dd/MM/yyyy hh:mm:ss";
+            this.FechaRecuperacionGridColumn.DisplayFormat.FormatString = "dd/MM/yyyy HH:mm:ss";
             this.FechaRecuperacionGridColumn.DisplayFormat.FormatType = DevExpress.Utils.FormatType.DateTime;
             this.FechaRecuperacionGridColumn.FieldName = "FechaRecuperacion";
             this.FechaRecuperacionGridColumn.Name = "FechaRecuperacionGridColumn";
@@ -1153,7 +1153,7 @@ namespace BuzonTributario
             // FechaNotificacionGridColumn
             // 
             this.FechaNotificacionGridColumn.Caption = "Fecha de notificación";
-            this.FechaNotificacionGridColumn.DisplayFormat.FormatString = "dd/MM/yyyy hh:mm:ss";
+            this.FechaNotificacionGridColumn.DisplayFormat.FormatString = "dd/MM/yyyy HH:mm:ss";
             this.FechaNotificacionGridColumn.DisplayFormat.FormatType = DevExpress.Utils.FormatType.DateTime;
             this.FechaNotificacionGridColumn.FieldName = "FechaNotificacion";
             this.FechaNotificacionGridColumn.Name = "FechaNotificacionGridColumn";
