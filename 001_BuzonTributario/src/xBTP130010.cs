@@ -963,6 +963,10 @@ namespace BuzonTributario
         #region Designer
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                DevExpress.XtraEditors.DXErrorProvider.DXErrorProvider.GetErrorIcon -= DXErrorProvider_GetErrorIcon;
+            }
             if (disposing && components != null)
             {
                 components.Dispose();
