@@ -790,7 +790,10 @@ namespace BuzonTributarioCore.BusinessLayer
                         UserInitials = LORVAVEX.PROCNASA.GLOBAL.gUsuario.Iniciales,
                         UploadDate = DateTime.Now
                     };
-                    CLS_FileFieldAttachmentBAL fileFieldBAL = new CLS_FileFieldAttachmentBAL();
+                    CLS_FileFieldAttachmentBAL fileFieldBAL = new CLS_FileFieldAttachmentBAL()
+                    {
+                        ConnectionString = ConnectionString
+                    };
                     fileFieldBAL.Save(FileAttachInfo);
                 }
 
@@ -841,7 +844,10 @@ namespace BuzonTributarioCore.BusinessLayer
         {
             try
             {
-                CLS_FileFieldAttachmentBAL fileFieldBAL = new CLS_FileFieldAttachmentBAL();
+                CLS_FileFieldAttachmentBAL fileFieldBAL = new CLS_FileFieldAttachmentBAL()
+                {
+                    ConnectionString = ConnectionString
+                };
                 string filename = fileFieldBAL.GetFileName(bookInfo.Id, "E", Id, FieldName);
 
                 if (!string.IsNullOrEmpty(filename))
@@ -1235,8 +1241,9 @@ namespace BuzonTributarioCore.BusinessLayer
                 int startIndexHeader = Text.IndexOf($"[{headerTax}]");
                 // The search for the next "[" skips 10 more characters past the bracketed header.
                 // The section body is then taken from the header up to the next header. If no
-                // later "[" exists, IndexOf returns -1 and the length worked out next is negative.
-                int startIndexSeccion = Text.IndexOf("[", startIndexHeader + $"[{headerTax}]".Length + 10);
+                // later "[" exists, the section runs to the end of the text.
+                int startIndexSeccion = Text.IndexOf("[", Math.Min(startIndexHeader + $"[{headerTax}]".Length + 10, Text.Length));
+                if (startIndexSeccion < 0) startIndexSeccion = Text.Length;
                 // This is the length of the section, not an end index. For example, a header at
                 // 100 and the next "[" at 400 give 300 characters.
                 int finalIndexSeccion = startIndexSeccion - startIndexHeader;
