@@ -172,10 +172,16 @@ namespace BuzonTributarioCore.BusinessLayer
                     string connStr = clsFunction.NewConnectionString(Convert.ToInt32(dr["IdProyecto"]));
                     decimal saldoFavor = Convert.ToDecimal(dr["SaldoFavor"]);
                     string idEmpresa = (string)dr["IdEmpresa"];
-                    // getMonthNumber maps the period name to its month number; 0 from here reaches
-                    // GetBusinessDay and throws, ending the whole loop.
+                    // getMonthNumber maps the period name to its month number; a 0 is reported and
+                    // the row skipped, since GetBusinessDay would throw on it.
                     int periodoDeclaracion = SemaforoDevolucionDAL.getMonthNumber(Convert.ToString(dr["Periodo"]));
                     int ejercicio = Convert.ToInt32(Convert.ToString(dr["Ejercicio"]));
+                    if (periodoDeclaracion == 0)
+                    {
+                        CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "REFRESHROW", IntValue = row, StrValue = "No se puede convertir el periodo" });
+                        row++;
+                        continue;
+                    }
                     // Any TipoDeclaracion other than exactly "Normal" counts as complementary (1).
                     // This flag is also passed as @ExcluirSemaforo.
                     int complementaria = Convert.ToString(dr["TipoDeclaracion"]) == "Normal" ? 0 : 1;
@@ -198,7 +204,7 @@ namespace BuzonTributarioCore.BusinessLayer
                             { "@Descripcion","Generado automáticamente por INFOSAT" },
                             { "@IdEmpresa",idEmpresa },
                             { "@Importe_Presentacion",saldoFavor },
-                            { "@Fecha_Presentacion",Convert.ToDateTime(dr["FechaPresentacion"]).ToString("yyyy-MM-dd hh:mm:ss") },
+                            { "@Fecha_Presentacion",Convert.ToDateTime(dr["FechaPresentacion"]).ToString("yyyy-MM-dd HH:mm:ss") },
                             { "@Fecha_Declaracion",GetBusinessDay(periodoDeclaracion, Convert.ToInt32(ejercicio)) },
                             { "@Autor","InfoSAT" },
                             { "@Auto",1 },
@@ -249,9 +255,9 @@ namespace BuzonTributarioCore.BusinessLayer
                     // this access.
                     if (dtSyncData.Rows[0]["Importe_Autorizado"] == DBNull.Value || Convert.ToDecimal(dtSyncData.Rows[0]["Importe_Autorizado"]) == 0)
                     {
-                        fhaCambio = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                        fhaCambio = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                         if (!string.IsNullOrWhiteSpace(Convert.ToString(dr["FHA_CAMBIO"])))
-                            fhaCambio = Convert.ToDateTime(dr["FHA_CAMBIO"]).ToString("yyyy-MM-dd hh:mm:ss");
+                            fhaCambio = Convert.ToDateTime(dr["FHA_CAMBIO"]).ToString("yyyy-MM-dd HH:mm:ss");
 
                         var paramUpdAut = new Dictionary<string, object>
                         {
@@ -309,9 +315,9 @@ namespace BuzonTributarioCore.BusinessLayer
                             }
                             // FHA_CAMBIO is used as the answer date when present; otherwise the
                             // current time is used. A non-empty value that isn't a date throws.
-                            fhaCambio = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                            fhaCambio = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                             if (!string.IsNullOrWhiteSpace(Convert.ToString(dr["FHA_CAMBIO"])))
-                                fhaCambio = Convert.ToDateTime(dr["FHA_CAMBIO"]).ToString("yyyy-MM-dd hh:mm:ss");
+                                fhaCambio = Convert.ToDateTime(dr["FHA_CAMBIO"]).ToString("yyyy-MM-dd HH:mm:ss");
 
                             var param = new Dictionary<string, object>
                             {
@@ -325,7 +331,7 @@ namespace BuzonTributarioCore.BusinessLayer
                                 var param2 = new Dictionary<string, object>();
                                 param2.Add("@IdDeclaracion", idDeclaracion);
                                 param2.Add("@RequerimientoTipo", "REQ1");
-                                param2.Add("@Fecha_Requerimiento", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
+                                param2.Add("@Fecha_Requerimiento", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
                                 param2.Add("@Fecha_Contestacion", fhaCambio);
                                 param2.Add("@No_Requerimiento", "Requerimiento 1");
                                 SemaforoDevolucionDAL.insertarRequerimiento(param2);
@@ -337,9 +343,9 @@ namespace BuzonTributarioCore.BusinessLayer
                         case "En Proceso de Pago":
                         case "Autorizada Total":
 
-                            fhaCambio = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                            fhaCambio = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                             if (!string.IsNullOrWhiteSpace(Convert.ToString(dr["FHA_CAMBIO"])))
-                                fhaCambio = Convert.ToDateTime(dr["FHA_CAMBIO"]).ToString("yyyy-MM-dd hh:mm:ss");
+                                fhaCambio = Convert.ToDateTime(dr["FHA_CAMBIO"]).ToString("yyyy-MM-dd HH:mm:ss");
                             if (dtSyncData.Rows[0]["Importe_Autorizado"] == DBNull.Value || Convert.ToDecimal(dtSyncData.Rows[0]["Importe_Autorizado"]) == 0)
                             {
                                 var paramUpd = new Dictionary<string, object>
@@ -368,7 +374,7 @@ namespace BuzonTributarioCore.BusinessLayer
                                     continue;
                                 }
                             }
-                            fecha = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                            fecha = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                             var paramReq = new Dictionary<string, object>
                                 {
                                     { "@IdDeclaracion", idDeclaracion },
@@ -472,7 +478,7 @@ namespace BuzonTributarioCore.BusinessLayer
                     int periodoDeclaracion = SemaforoDevolucionDAL.getMonthNumber(Convert.ToString(dr["Periodo"]));
                     int ejercicio = Convert.ToInt32(Convert.ToString(dr["Ejercicio"]));
                     // getMonthNumber returns 0 for a period name it can't convert. This path
-                    // catches that before GetBusinessDay would throw. SendDeclarations has no such
+                    // catches that before GetBusinessDay would throw. SendDeclarations has the same
                     // guard.
                     if (periodoDeclaracion == 0)
                     {
@@ -498,7 +504,7 @@ namespace BuzonTributarioCore.BusinessLayer
                             { "@Descripcion","Generado automáticamente por INFOSAT" },
                             { "@IdEmpresa",idEmpresa },
                             { "@Importe_Presentacion",saldoFavor },
-                            { "@Fecha_Presentacion",Convert.ToDateTime(dr["FechaPresentacion"]).ToString("yyyy-MM-dd hh:mm:ss") },
+                            { "@Fecha_Presentacion",Convert.ToDateTime(dr["FechaPresentacion"]).ToString("yyyy-MM-dd HH:mm:ss") },
                             { "@Fecha_Declaracion",GetBusinessDay(periodoDeclaracion, Convert.ToInt32(ejercicio)) },
                             { "@Autor","InfoSAT" },
                             { "@Auto",1 },
@@ -524,7 +530,7 @@ namespace BuzonTributarioCore.BusinessLayer
                             // path.
                             if (dtSyncData.Rows[0]["Importe_Autorizado"] == DBNull.Value || Convert.ToDecimal(dtSyncData.Rows[0]["Importe_Autorizado"]) == 0)
                             {
-                                fhaCambio = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                                fhaCambio = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                 var paramUpdAut = new Dictionary<string, object>
                                 {
                                     { "@IdDeclaracion", idDeclaracion },
@@ -564,7 +570,7 @@ namespace BuzonTributarioCore.BusinessLayer
                                             continue;
                                         }
                                     }
-                                    fhaCambio = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                                    fhaCambio = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                     var param = new Dictionary<string, object>
                                     {
                                         { "@IdDeclaracion", idDeclaracion },
@@ -577,7 +583,7 @@ namespace BuzonTributarioCore.BusinessLayer
                                         var param2 = new Dictionary<string, object>();
                                         param2.Add("@IdDeclaracion", idDeclaracion);
                                         param2.Add("@RequerimientoTipo", "REQ1");
-                                        param2.Add("@Fecha_Requerimiento", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
+                                        param2.Add("@Fecha_Requerimiento", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
                                         param2.Add("@Fecha_Contestacion", fhaCambio);
                                         param2.Add("@No_Requerimiento", "Requerimiento 1");
                                         SemaforoDevolucionDAL.insertarRequerimiento(param2);
@@ -589,7 +595,7 @@ namespace BuzonTributarioCore.BusinessLayer
                                 case "En Proceso de Pago":
                                 case "Autorizada Total":
 
-                                    fhaCambio = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                                    fhaCambio = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                     if (dtSyncData.Rows[0]["Importe_Autorizado"] == DBNull.Value || Convert.ToDecimal(dtSyncData.Rows[0]["Importe_Autorizado"]) == 0)
                                     {
                                         var paramUpd = new Dictionary<string, object>
@@ -611,7 +617,7 @@ namespace BuzonTributarioCore.BusinessLayer
                                 case "Requerida":
                                     string estatusRequerido = "02";
                                     string fecha = string.Empty;
-                                    fecha = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                                    fecha = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                     var paramReq = new Dictionary<string, object>
                                     {
                                         { "@IdDeclaracion", idDeclaracion },
@@ -646,6 +652,8 @@ namespace BuzonTributarioCore.BusinessLayer
                                     {
                                         { "@IdDeclaracion", idDeclaracion },
                                         { "@No_Documento", noControl },
+                                        { "@Importe_Recibido", drChild["MontoPagado"] },
+                                        { "@Fecha_Recibido", drChild["FechaPago"] },
                                         { "@Estatus_Declaracion", "06" }
                                     };
                                     if (validateParameters(paramDep, new string[] { "@IdDeclaracion" }))
