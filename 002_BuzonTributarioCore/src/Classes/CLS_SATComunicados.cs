@@ -84,6 +84,7 @@ namespace BuzonTributarioCore.Classes
             {
                 IsFinished = false;
                 currentStep = Steps.InitialPage;
+                attempsLogin = 0;
                 HideWebBrowser.Navigate(Links.LoginPage); 
                 if (WaitForFinish)
                 {
@@ -139,12 +140,12 @@ namespace BuzonTributarioCore.Classes
                         break;
 
                     // FolioSAT is the group 1 text of the fourth quoted value in the row's HTML;
-                    // fewer than four quoted values makes the indexer throw and aborts the whole
-                    // scan.
+                    // fewer than four quoted values give an empty folio.
+                    var folioMatches = Regex.Matches(MsgRow.OuterHtml, "'([^']*)'|'([^']*)'");
                     CLS_Comunicado_Info comunisado = new CLS_Comunicado_Info()
                     {
                         FechaRecuperacion = DateTime.Now,
-                        FolioSAT = $"{Regex.Matches(MsgRow.OuterHtml, "'([^']*)'|'([^']*)'")?[3]?.Groups[1]?.Value.Trim()}" ?? "",
+                        FolioSAT = folioMatches.Count > 3 ? folioMatches[3].Groups[1].Value.Trim() : "",
                         Encabezado = MsgRow.InnerText?.Trim(),
                         Contenido = MsgDetailRow.InnerText?.Trim(),
                         ContenidoHtml = MsgDetailRow.InnerHtml?.Trim(),
@@ -188,12 +189,15 @@ namespace BuzonTributarioCore.Classes
                         else
                         {
                             // An already stored notice that is now read gets its detection date
-                            // reset to now on every run, not only the first time it is seen read.
+                            // set only the first time it is seen read.
                             if (comunisado.Leido)
                             {
                                 var comunicadoBase = bo.GetEntityObject(comunisado.FolioSAT);
-                                comunicadoBase.FechaDeteccionLectura = DateTime.Now;
-                                bo.Save(comunicadoBase);
+                                if (comunicadoBase.FechaDeteccionLectura == default)
+                                {
+                                    comunicadoBase.FechaDeteccionLectura = DateTime.Now;
+                                    bo.Save(comunicadoBase);
+                                }
                             }
                         }
                     }
