@@ -522,7 +522,7 @@ namespace BuzonTributarioCore.Classes
                 //Validamos que no estemos en logout.
                 if (currentStep != Steps.Logout)
                 {
-                    HideWebBrowser.Navigate(Links.LogoutPage);
+                    LogOut();
                 }
 
                 // ProcessError runs after the logout navigation has started, so ErrorMessage is
