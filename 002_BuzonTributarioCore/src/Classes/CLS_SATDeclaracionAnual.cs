@@ -393,8 +393,15 @@ namespace BuzonTributarioCore.Classes
                         // Go on to the next year. The index goes back to -1 so that the next call
                         // raises it to 0, the first declaration option.
                         currentDeclarationIndex = -1;
-                        // This recursive call repeats the advance. It stops at the year check
-                        // below, which triggers once the year passes the current calendar year.
+                        // Once the year passes the current calendar year, the crawl ends and logs
+                        // out instead of repeating the advance.
+                        if (ejercicio > DateTime.Now.Year)
+                        {
+                            ProgressChanged("Declaración anual", "Cerrando sesión.");
+                            CurrentStep = Steps.LogOut;
+                            HideWebBrowser.Navigate(CLS_SATDeclaracionAnual.Links.LogOut);
+                            return false;
+                        }
                         return SelectOptions();
                     }
                     declaracionItem.SetAttribute("selected", "true");
