@@ -429,7 +429,7 @@ namespace BuzonTributarioCore.Classes
                     HtmlElement element = HideWebBrowser.Document.GetElementById("MainContent_wucConsultasDeclaracion_gvDeclaraciones_lbtnNumOp_" + this.currentDocumentIndex);
                     // A missing element yields operation number 0 here. The null check on the next
                     // line ends the loop before that value is used.
-                    int NoOperation = Convert.ToInt32(((element != null) ? element.InnerText : null) != null ? element.InnerText.Trim() : "0");
+                    long NoOperation = Convert.ToInt64(((element != null) ? element.InnerText : null) != null ? element.InnerText.Trim() : "0");
                     if (element == null)
                     {
                         // The next page load will pick the next declaration type, starting again
@@ -519,7 +519,7 @@ namespace BuzonTributarioCore.Classes
                     // already started the logout in that case, so the walk just stops.
                     if ( !CheckForCurrentExercise () )
                     {
-                        break;
+                        return;
                     }
 
                     int indexTaxType = 1;
@@ -704,7 +704,7 @@ namespace BuzonTributarioCore.Classes
                         continue;
                     }
 
-                    int noOperation = Convert.ToInt32 ( tableRow.Children[ 0 ]?.InnerText?.Trim () ?? "0" );
+                    long noOperation = Convert.ToInt64 ( tableRow.Children[ 0 ]?.InnerText?.Trim () ?? "0" );
                     var existe = obligacionBAL.GetEntityObject ( noOperation , Concept );
                     
                     if ( existe == null )
@@ -1188,6 +1188,7 @@ namespace BuzonTributarioCore.Classes
             {
                 if ( CurrentStep != CLS_SATDeclaraciones.Steps.LogOut )
                 {
+                    CurrentStep = CLS_SATDeclaraciones.Steps.LogOut;
                     HideWebBrowser.Navigate ( "https://loginda.siat.sat.gob.mx/nidp/app/plogout" );
                 }
 
