@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using BuzonTributarioCore.Classes;
@@ -350,7 +351,7 @@ namespace BuzonTributarioCore.Classes
                             if (!(checkConceptContainer.Children.Count > 0))
                             {
                                 currentIndex++;
-                                break;
+                                continue;
                             }
                             HtmlElementCollection inputs = checkConceptContainer.GetElementsByTagName("input");
                             HtmlElementCollection labels = checkConceptContainer.GetElementsByTagName("label");
@@ -383,6 +384,11 @@ namespace BuzonTributarioCore.Classes
                     Ejercicio--;
                     CurrentStep = Steps.OnObligaciones;
                     HideWebBrowser.Navigate(Links.Obligatorias.ObligatoriaPage);
+                }
+                else if (!IsHistoric)
+                {
+                    CurrentStep = Steps.LogOut;
+                    HideWebBrowser.Navigate(Links.Declaraciones.LogOut);
                 }
             }
             catch (Exception ex)
@@ -495,7 +501,7 @@ namespace BuzonTributarioCore.Classes
                             Concepto = Concept,
                             Archivo = string.Format("{0}_{1}.pdf", Concept.Replace(" ", ""), numeroOperacion)
                         };
-                        HtmlElement downloadPDFlink = ele.Children[0]?.GetElementsByTagName("a")?[0];
+                        HtmlElement downloadPDFlink = ele.Children[0]?.GetElementsByTagName("a")?.Cast<HtmlElement>().FirstOrDefault();
                         ProgressChanged("Descargando documento", Concept ?? "");
                         this.DownloadAndSaveDeclarationDetail(obligacionDetalle, downloadPDFlink);
                     }                   
