@@ -230,12 +230,18 @@ namespace BuzonTributarioCore.Classes
                     }
 
                     // FolioAdministrativo is the lookup key. An existing record replaces the
-                    // scraped values, so its Id and stored file names are reused and no duplicate
-                    // is saved.
+                    // scraped values, apart from a newly detected read state, so its Id and stored
+                    // file names are reused and no duplicate is saved.
                     CLS_Notificacion_Info notObj = notificacionBAL.GetEntityObjectByFolioAdministrativo(Notificacion.FolioAdministrativo);
 
                     if (notObj != null)
                     {
+                        if (Leido && !notObj.Leido)
+                        {
+                            notObj.Leido = true;
+                            notObj.FechaDeteccionLectura = DateTime.Now;
+                            notificacionBAL.Save(notObj);
+                        }
                         Notificacion = notObj;
                     }
                     else
@@ -292,7 +298,7 @@ namespace BuzonTributarioCore.Classes
 
                     // A response of 1024 bytes or less is not saved. The field then stays empty,
                     // so a later run tries this file again.
-                    if (fileData.Length > 1024)
+                    if (fileData != null && fileData.Length > 1024)
                     {
                         notificacionBAL.SaveFile(Notificacion.Id, $"AvisoNotificacion_{Notificacion.FolioAdministrativo}", "AvisoNotificacionFile", fileData);
                         Notificacion.AvisoNotificacionFile = $"AvisoNotificacion_{Notificacion.FolioAdministrativo}.pdf";
@@ -305,7 +311,7 @@ namespace BuzonTributarioCore.Classes
                     Wait(3);
                     var fileData = DownloadData(Links.NotificationsStaticPDF);
 
-                    if (fileData.Length > 1024)
+                    if (fileData != null && fileData.Length > 1024)
                     {
                         notificacionBAL.SaveFile(Notificacion.Id, $"ActoAdministrativo_{Notificacion.FolioAdministrativo}", "ActoAdministrativoFile", fileData);
                         Notificacion.ActoAdministrativoFile = $"ActoAdministrativo_{Notificacion.FolioAdministrativo}.pdf";
@@ -326,7 +332,7 @@ namespace BuzonTributarioCore.Classes
                     Wait(3);
                     var fileData = DownloadData(Links.NotificationsStaticPDF);
 
-                    if (fileData.Length > 1024)
+                    if (fileData != null && fileData.Length > 1024)
                     {
                         notificacionBAL.SaveFile(Notificacion.Id, $"AcuseNotificacion_{Notificacion.FolioAdministrativo}", "AcuseNotificacionFile", fileData);
                         Notificacion.AcuseNotificacionFile = $"AcuseNotificacion_{Notificacion.FolioAdministrativo}.pdf";
@@ -363,7 +369,8 @@ namespace BuzonTributarioCore.Classes
                 newWebClient.DownloadDataCompleted += (s, e) =>
                 {
                     isDownloading = false;
-                    data = e.Result;
+                    if (e.Error == null && !e.Cancelled)
+                        data = e.Result;
                 };
 
                 newWebClient.DownloadDataAsync(new Uri(url));
