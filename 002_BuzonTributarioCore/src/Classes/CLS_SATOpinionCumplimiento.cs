@@ -127,13 +127,12 @@ namespace BuzonTributarioCore.Classes
             {
                 ProgressChanged("Iniciando por eFirma.", "");
                 // After the launcher loads, injected script navigates to the certificate login.
-                // The loop below waits for that exact URL with no limit.
+                // The wait below for that exact URL is limited to 60 one-second waits.
                 _webView.LoadUrlAndWait(Links.LaucherPage);
                 Wait(5);
                 RedirectToEfirma();
 
-                while (_webView.Url != Links.LoginPage)
-                    Wait(1);
+                WaitRedirectedToUrl(Links.LoginPage, 60);
                 EFirmaLogin();
                 WaitRedirectedToUrl(Links.MainPage, 60);
 
@@ -329,9 +328,9 @@ namespace BuzonTributarioCore.Classes
         {
             try
             {
-                // Without a downloaded file nothing is stored, and no error is raised.
+                // Without a downloaded file nothing is stored, and an error is raised.
                 if (!_fileDownloaded || !File.Exists(_fileFullPath))
-                    return;
+                    throw new Exception("No se descargó el archivo pdf.");
 
                 CLS_OpinionCumplimiento_BAL opinionCumplimientoBAL = new CLS_OpinionCumplimiento_BAL();
                 CLS_OpinionCumplimiento_Info entityObject = new CLS_OpinionCumplimiento_Info
