@@ -201,16 +201,19 @@ namespace BuzonTributarioCore.Classes
         }
 
         /// <summary>
-        /// Polls every second with no limit until either the result form or a message appears; it
-        /// never returns if neither loads.
+        /// Polls every second until either the result form or a message appears; when a timeout is
+        /// configured and neither loads in time, it throws.
         /// </summary>
         private void WaitForLoadResult()
         {
             var ValidForm = HideWebBrowser.Document.GetElementById(Controls.RfcValidInput);
             var ValidMessageDiv = HideWebBrowser.Document.GetElementById(Controls.MessageValidaDiv);
+            var startTime = DateTime.Now;
 
             while (ValidForm == null && string.IsNullOrEmpty(ValidMessageDiv?.InnerText))
             {
+                if (TimeOut > 0 && (DateTime.Now - startTime).TotalMinutes >= TimeOut)
+                    throw new Exception("Tiempo de espera finalizado.");
                 Wait(1);
                 ValidForm = HideWebBrowser.Document.GetElementById(Controls.RfcValidInput);
                 ValidMessageDiv = HideWebBrowser.Document.GetElementById(Controls.MessageValidaDiv);
