@@ -385,7 +385,6 @@ namespace BuzonTributarioCore.DataLayer
                         new CLS_FieldValues("FolioAdministrativo", notificacionInfo.FolioAdministrativo, ModEnums.FieldType.TEXT),
                         new CLS_FieldValues("AutoridadEmisora", notificacionInfo.AutoridadEmisora, ModEnums.FieldType.TEXT),
                         new CLS_FieldValues("ActoAdministrativo",  notificacionInfo.ActoAdministrativo, ModEnums.FieldType.TEXT),
-                        new CLS_FieldValues("FechaNotificacion",  notificacionInfo.FechaNotificacion.ToString(), ModEnums.FieldType.DATETIME),
                         new CLS_FieldValues("Prioridad", ((int)notificacionInfo.Prioridad).ToString(), ModEnums.FieldType.NUMERIC),
                         new CLS_FieldValues("RFCEmpresa", notificacionInfo.RFCEmpresa, ModEnums.FieldType.TEXT),
                         new CLS_FieldValues("Leido", (notificacionInfo.Leido ? 1 : 0).ToString(), ModEnums.FieldType.NUMERIC),
@@ -393,8 +392,11 @@ namespace BuzonTributarioCore.DataLayer
                         new CLS_FieldValues("ActoAdministrativoFile", notificacionInfo.ActoAdministrativoFile, ModEnums.FieldType.TEXT),
                         new CLS_FieldValues("AcuseNotificacionFile", notificacionInfo.AcuseNotificacionFile, ModEnums.FieldType.TEXT)
                     };
-                    // FechaDeteccionLectura is written only once it is set. FechaNotificacion, by
-                    // contrast, is always sent, even when it still holds its default value.
+                    // FechaNotificacion and FechaDeteccionLectura are written only once they are set.
+                    if (notificacionInfo.FechaNotificacion != DateTime.MinValue)
+                    {
+                        hFields.Add(new CLS_FieldValues("FechaNotificacion", notificacionInfo.FechaNotificacion.ToString(), ModEnums.FieldType.DATETIME));
+                    }
                     if (notificacionInfo.FechaDeteccionLectura != DateTime.MinValue)
                     {
                         hFields.Add(new CLS_FieldValues("FechaDeteccionLectura", notificacionInfo.FechaDeteccionLectura.ToString(), ModEnums.FieldType.DATETIME));
