@@ -100,7 +100,7 @@ namespace BuzonTributarioCore.DataLayer
             {
                 foreach (int key in primaryKeys)
                 {
-                    primaryKeyStatement += schema.Rows[key]["ColumnName"].ToString() + ", ";
+                    primaryKeyStatement += schema.Columns[key].ColumnName.ToString() + ", ";
                 }
             }
             else
@@ -145,10 +145,10 @@ namespace BuzonTributarioCore.DataLayer
             switch (type.ToString())
             {
                 case "System.String":
-                    // A size of -1 (no MaxLength set on the DataColumn) becomes VARCHAR(255).
+                    // A size of -1 (no MaxLength set on the DataColumn) becomes VARCHAR(MAX).
                     // Above 8000 it becomes VARCHAR(MAX). Otherwise the size is used as is, so 50
                     // gives VARCHAR(50).
-                    return "VARCHAR(" + (columnSize == -1 ? "255" : columnSize > 8000 ? "MAX" : columnSize.ToString()) + ")";
+                    return "VARCHAR(" + (columnSize == -1 ? "MAX" : columnSize > 8000 ? "MAX" : columnSize.ToString()) + ")";
                 case "System.Decimal":
                     // Any positive scale maps to REAL. With scale 0, a precision above 10 gives
                     // BIGINT and anything else gives INT.
