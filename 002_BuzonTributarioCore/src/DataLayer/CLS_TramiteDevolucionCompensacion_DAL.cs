@@ -202,7 +202,7 @@ namespace BuzonTributarioCore.DataLayer
                 };
 
                 // The record is located by Id, which is the NUM_DOC of the header row.
-                return Functions.UpdateinBook(BookName, fieldValues, null, TramiteDevolucionCompensacionInfo.Id);
+                return Functions.UpdateinBook(BookName, fieldValues, null, TramiteDevolucionCompensacionInfo.Id, ConnectionString);
             }
             catch (Exception exception)
             {
@@ -841,17 +841,17 @@ namespace BuzonTributarioCore.DataLayer
                     "FechaPresentacion",
                     "FechaPago");
 
-                // This subtracts the return's filing date from the request's filing date and then
-                // takes the day-of-month part of the result with DATEPART(DD, ...).
+                // This counts the days elapsed from the return's filing date to the request's
+                // filing date with DATEDIFF(DD, ...).
                 script.AppendFormat(
-                   "DATEPART(DD,(T.{0} - D.{1})) AS CICLOPRESENTACION, \n",
+                   "DATEDIFF(DD,D.{1},T.{0}) AS CICLOPRESENTACION, \n",
                    "FechaPresentacion",
                    "FechaPresentacion");
 
                 // This is the same calculation between the request's payment date and its filing
                 // date. It is null when FechaPago is null.
                 script.AppendFormat(
-                  "DATEPART(DD,(T.{0} - T.{1})) AS CICLORECUPERACION, \n",
+                  "DATEDIFF(DD,T.{1},T.{0}) AS CICLORECUPERACION, \n",
                   "FechaPago",
                   "FechaPresentacion");
 
