@@ -460,7 +460,7 @@ namespace BuzonTributarioCore.BusinessLayer
 
                 if (!File.Exists(path))
                 {
-                    var Bytes = new CLS_FileFieldAttachmentBAL().GetFileData(bookInfo.Id, "E", comunicadoInfo.Id, "Acuse");
+                    var Bytes = new CLS_FileFieldAttachmentBAL() { ConnectionString = ConnectionString }.GetFileData(bookInfo.Id, "E", comunicadoInfo.Id, "Acuse");
                     File.WriteAllBytes(path, Bytes);
                 }
                 return path;
