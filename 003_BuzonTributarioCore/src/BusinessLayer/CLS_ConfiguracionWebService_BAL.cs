@@ -40,17 +40,17 @@ namespace BuzonTributarioCore.BusinessLayer
                 var request = (HttpWebRequest)WebRequest.Create(Url);
                 request.Method = "POST";
                 request.ContentType = "text/xml; charset=utf-8";
-                request.ContentLength = requestXML.Length;
+                request.ContentLength = Encoding.UTF8.GetByteCount(requestXML);
 
                 using (var strwrtr = request.GetRequestStream())
                 {
-                    using (var stwrtr = new StreamWriter(strwrtr, Encoding.Default))
+                    using (var stwrtr = new StreamWriter(strwrtr, new UTF8Encoding(false)))
                     {
                         stwrtr.Write(requestXML);
                     }
                 }
 
-                using (var sr = new StreamReader(request.GetResponse().GetResponseStream(), Encoding.Default))
+                using (var sr = new StreamReader(request.GetResponse().GetResponseStream(), Encoding.UTF8))
                 {
                     var result = sr.ReadToEnd();
                     ResultXML = new XmlDocument();
