@@ -415,7 +415,10 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer
     /// <summary>Attachments of book fields, kept in dbFilesUploaded (Cve_Bloq = book id, Enc_Det = row, Campo = field).</summary>
     public class CLS_FileFieldAttachmentBAL
     {
-        public string ConnectionString { get; set; } = GLOBAL.CONFIG?.SystemConnectionString;
+        private string connectionString;
+
+        /// <summary>Null names the system database, as for a BAL built without a connection string.</summary>
+        public string ConnectionString { get => connectionString ?? GLOBAL.CONFIG?.SystemConnectionString; set => connectionString = value; }
 
         /// <summary>Stores the file; a file already kept for the same field of the same row is replaced.</summary>
         public void Save(CLS_FileFieldAttachInfo info)

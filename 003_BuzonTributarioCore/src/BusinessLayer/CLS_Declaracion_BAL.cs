@@ -759,7 +759,7 @@ namespace BuzonTributarioCore.BusinessLayer
                         UploadDate = DateTime.Now
                     };
 
-                    new CLS_FileFieldAttachmentBAL().Save(fileFieldAttachInfo);
+                    new CLS_FileFieldAttachmentBAL { ConnectionString = ConnectionString }.Save(fileFieldAttachInfo);
                 }
             }
             catch (Exception ex)
@@ -804,7 +804,7 @@ namespace BuzonTributarioCore.BusinessLayer
         {
             try
             {
-                CLS_FileFieldAttachmentBAL fileFieldAttach = new CLS_FileFieldAttachmentBAL();
+                CLS_FileFieldAttachmentBAL fileFieldAttach = new CLS_FileFieldAttachmentBAL { ConnectionString = ConnectionString };
 
                 var fileName = fileFieldAttach.GetFileName(bookInfo.Id, "E", Id, FieldName);
                 if (!string.IsNullOrEmpty(fileName))
@@ -1181,9 +1181,10 @@ namespace BuzonTributarioCore.BusinessLayer
                 string SectionTag = "DETERMINACIÓN DEL IMPUESTO EMPRESARIAL A TASA ÚNICA";
                 int initIndex = Text.IndexOf("[" + SectionTag + "]");
                 // The end of the section is the next "[" found at least 10 characters past the
-                // closing bracket of the header. If there is no later "[", IndexOf returns -1, the
-                // length turns negative, and Substring throws.
-                int length = Text.IndexOf("[", initIndex + ("[" + SectionTag + "]").Length + 10) - initIndex;
+                // closing bracket of the header. If there is no later "[", the section runs to the
+                // end of the text.
+                int endIndex = Text.IndexOf("[", Math.Min(initIndex + ("[" + SectionTag + "]").Length + 10, Text.Length));
+                int length = (endIndex < 0 ? Text.Length : endIndex) - initIndex;
                 string Formated = Text.Substring(initIndex, length);
                 /// Cargar los campos de la tabla
                 string[] Fields = _declarationDictionary[SectionTag];

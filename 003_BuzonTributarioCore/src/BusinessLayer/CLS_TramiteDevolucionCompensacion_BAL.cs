@@ -813,7 +813,7 @@ namespace BuzonTributarioCore.BusinessLayer
                         UploadDate = DateTime.Now
                     };
 
-                    var eBookFileBAL = new CLS_FileFieldAttachmentBAL();
+                    var eBookFileBAL = new CLS_FileFieldAttachmentBAL { ConnectionString = ConnectionString };
                     eBookFileBAL.Save(fileInfo);
                 }
             }
@@ -843,7 +843,7 @@ namespace BuzonTributarioCore.BusinessLayer
         {
             try
             {
-                var bookFileBAL = new CLS_FileFieldAttachmentBAL();
+                var bookFileBAL = new CLS_FileFieldAttachmentBAL { ConnectionString = ConnectionString };
                 // The attachment is looked up by book, section 'E', row Id and field name. Null is
                 // returned when there is no attachment, so callers must check for it.
                 var fileTempName = bookFileBAL.GetFileName(bookInfo.Id, "E", Id, FieldName);
