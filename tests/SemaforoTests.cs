@@ -6,6 +6,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using BuzonTributarioCore.BusinessLayer;
 using BuzonTributarioCore.BusinessLayer.Funciones;
+using BuzonTributarioCore.DataLayer;
 using BuzonTributarioCore.EntityObjects;
 using LORVAVEX.EVRERA.BackgroundTask;
 using LORVAVEX.EVRERA.DataAccess;
@@ -40,7 +41,7 @@ namespace BuzonTributario.Tests
 
         public void Dispose() => db.Dispose();
 
-        /// <summary>The project's books with its company name and, per month, a 2024 declaration and (given a status) its refund request.</summary>
+        /// <summary>The project's books with its company name and, per month, a 2024 declaration filed at 15:30 and (given a status) its refund request, paid 40 days later.</summary>
         private static void Company(int project, params (string Periodo, string Tipo, string Estatus)[] declarations)
         {
             new CLS_Function().NewConnectionString(project);
@@ -50,11 +51,13 @@ namespace BuzonTributario.Tests
             long operacion = 1000 * project;
             foreach (var (periodo, tipo, estatus) in declarations)
             {
-                var presentada = new DateTime(2024, Array.IndexOf(Months, periodo) + 1, tipo == "Normal" ? 17 : 20);
+                var presentada = new DateTime(2024, Array.IndexOf(Months, periodo) + 1, tipo == "Normal" ? 17 : 20, 15, 30, 0);
                 new CLS_Declaracion_BAL().Save(new CLS_Declaracion_Info { TipoDeclaracion = tipo, Ejercicio = 2024, Periodo = periodo, FechaPresentacion = presentada, NoOperacion = ++operacion, SaldoFavor = 1000 });
-                if (estatus != null)
-                    new CLS_TramiteDevolucionCompensacion_BAL().Save(new CLS_TramiteDevolucionCompensacion_Info
-                        { NumeroControl = "DC" + operacion, Estatus = estatus, Ejercicio = 2024, Periodo = periodo, FechaPresentacion = presentada, MontoDevolver = 1000, NoDeclaracion = operacion.ToString() });
+                if (estatus == null) continue;
+                var tramite = new CLS_TramiteDevolucionCompensacion_Info { NumeroControl = "DC" + operacion, Estatus = estatus, Ejercicio = 2024, Periodo = periodo, FechaPresentacion = presentada,
+                                                                            MontoDevolver = 1000, MontoPagado = 900, FechaPago = presentada.AddDays(40), NoDeclaracion = operacion.ToString() };
+                tramite.Id = new CLS_TramiteDevolucionCompensacion_BAL().Save(tramite);
+                new CLS_TramiteDevolucionCompensacion_DAL().UpdateFechaPagoAndMontoPagado(tramite);
             }
         }
 
@@ -94,6 +97,8 @@ namespace BuzonTributario.Tests
                 "LEFT JOIN DeclaracionEstatus s ON s.IdDeclaracionEstatus = d.IdDeclaracionEstatus WHERE d.CompId = 'EMP1' ORDER BY d.IdDeclaracion", bal.ConnectionStringDalnolio);
             Assert.Equal(new[] { "1 12 0  0", "2 03 0 1000 1", "3 02 0 1000 1", "4 01 0 1000 0", "5 06 0 1000 0", "6 07 0 1000 0", "7 12 1  0", "7 01 0 1000 0" },
                 semaforo.Rows.Cast<DataRow>().Select(r => $"{r[0]} {r[1]} {Convert.ToInt32(r[2])} {r[3]} {r[4]}"));
+            DataRow mayo = SqlHelper.ExecuteDatatable("SELECT Fecha_Presentacion, Importe_Recibido, Fecha_Recibido FROM Declaracion WHERE CompId = 'EMP1' AND MONTH(Fecha_Declaracion) = 5", bal.ConnectionStringDalnolio).Rows[0];
+            Assert.Equal("17/05/2024 15:30 900 26/06/2024", $"{Convert.ToDateTime(mayo[0]):dd/MM/yyyy HH:mm} {Convert.ToInt32(mayo[1])} {Convert.ToDateTime(mayo[2]):dd/MM/yyyy}");
             data = null;
             bal.LoadData(callback, 2024, "Mayo", 1, false, false, ref data);
             Assert.Equal("Información sincronizada", data.Tables[0].Rows[0]["Estatus"]);

@@ -234,6 +234,14 @@ namespace BuzonTributarioCore.BusinessLayer
                     string IdEmpresa = (string)drDeclaracion["IdEmpresa"];
                     int Month = SemaforoDevolucionDAL.getMonthNumber(Convert.ToString(drDeclaracion["Periodo"]));
                     int Year = Convert.ToInt32(Convert.ToString(drDeclaracion["Ejercicio"]));
+                    // A month of 0 is reported and the row skipped, as in SyncDeclarations, since
+                    // GetBusinessDay would throw for it.
+                    if (Month == 0)
+                    {
+                        CallBack.FireEvent(new CLS_BackgroundResponseInfo() { StepCustom = "REFRESHROW", IntValue = row, StrValue = "No se puede convertir el periodo" });
+                        row++;
+                        continue;
+                    }
                     // Only the exact text "Normal" counts as a normal declaration. Any other
                     // value, including empty, is treated as complementary.
                     int isComplementary = Convert.ToString(drDeclaracion["TipoDeclaracion"]) == "Normal" ? 0 : 1;
@@ -256,7 +264,7 @@ namespace BuzonTributarioCore.BusinessLayer
                         {"@Descripcion", "Generado automáticamente por INFOSAT" },
                         {"@IdEmpresa",IdEmpresa },
                         {"@Importe_Presentacion",   saldoFavor},
-                        {"@Fecha_Presentacion",    Convert.ToDateTime(drDeclaracion["FechaPresentacion"]).ToString("yyyy-MM-dd hh:mm:ss")},
+                        {"@Fecha_Presentacion",    Convert.ToDateTime(drDeclaracion["FechaPresentacion"]).ToString("yyyy-MM-dd HH:mm:ss")},
                         {"@Fecha_Declaracion", GetBusinessDay(Month, Convert.ToInt32(Year)) },
                         {"@Autor", "InfoSAT" },
                         {"@Auto", 1 },
@@ -307,12 +315,12 @@ namespace BuzonTributarioCore.BusinessLayer
                     // null or zero, so an amount already recorded is never overwritten here.
                     if (dtDraftDeclarations.Rows[0]["Importe_Autorizado"] == DBNull.Value || Convert.ToDecimal(dtDraftDeclarations.Rows[0]["Importe_Autorizado"]) == 0)
                     {
-                            lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                            lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                             // Uses the change timestamp from the procedure when present, and the
                             // current time otherwise.
                             if (!string.IsNullOrWhiteSpace(Convert.ToString(drTramite["FHA_CAMBIO"])))
                             {
-                                lastUpdedDatetime = Convert.ToDateTime(drTramite["FHA_CAMBIO"]).ToString("yyyy-MM-dd hh:mm:ss");
+                                lastUpdedDatetime = Convert.ToDateTime(drTramite["FHA_CAMBIO"]).ToString("yyyy-MM-dd HH:mm:ss");
                             }  
 
                             Dictionary<string, object> parameterUpdateAuthorize = new Dictionary<string, object>()
@@ -380,10 +388,10 @@ namespace BuzonTributarioCore.BusinessLayer
                             }
                             else
                             {
-                                lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                                lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                 if (!string.IsNullOrWhiteSpace(Convert.ToString(drTramite["FHA_CAMBIO"])))
                                 {
-                                    lastUpdedDatetime = Convert.ToDateTime(drTramite["FHA_CAMBIO"]).ToString("yyyy-MM-dd hh:mm:ss");
+                                    lastUpdedDatetime = Convert.ToDateTime(drTramite["FHA_CAMBIO"]).ToString("yyyy-MM-dd HH:mm:ss");
                                 }
 
                                 var detDeclaracion = new Dictionary<string, object>
@@ -401,7 +409,7 @@ namespace BuzonTributarioCore.BusinessLayer
                                 {
                                     {"@IdDeclaracion",idDeclaracion },
                                     {"@RequerimientoTipo","REQ1" },
-                                    { "@Fecha_Requerimiento", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss")},
+                                    { "@Fecha_Requerimiento", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")},
                                     { "@Fecha_Contestacion", lastUpdedDatetime},
                                     { "@No_Requerimiento", "Requerimiento 1"}
                                 };
@@ -417,10 +425,10 @@ namespace BuzonTributarioCore.BusinessLayer
                         case "Autorizada":
                         case "En Proceso de Pago":
                         case "Autorizada Total":
-                            lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                            lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                             if (!string.IsNullOrWhiteSpace(Convert.ToString(drTramite["FHA_CAMBIO"])))
                             {
-                                lastUpdedDatetime = Convert.ToDateTime(drTramite["FHA_CAMBIO"]).ToString("yyyy-MM-dd hh:mm:ss");
+                                lastUpdedDatetime = Convert.ToDateTime(drTramite["FHA_CAMBIO"]).ToString("yyyy-MM-dd HH:mm:ss");
                             }
 
                             //No se ha agregado información del autorizado se agrega
@@ -459,7 +467,7 @@ namespace BuzonTributarioCore.BusinessLayer
                                 continue;
                             }
 
-                            lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                            lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                             var paraDetDeclaracion = new Dictionary<string, object>()
                                 {
                                     {"@IdDeclaracion", idDeclaracion},
@@ -610,7 +618,7 @@ namespace BuzonTributarioCore.BusinessLayer
                         {"@Descripcion", "Generado automáticamente por INFOSAT" },
                         {"@IdEmpresa",IdEmpresa },
                         {"@Importe_Presentacion",   saldoFavor},
-                        {"@Fecha_Presentacion",    Convert.ToDateTime(drDeclaracion["FechaPresentacion"]).ToString("yyyy-MM-dd hh:mm:ss")},
+                        {"@Fecha_Presentacion",    Convert.ToDateTime(drDeclaracion["FechaPresentacion"]).ToString("yyyy-MM-dd HH:mm:ss")},
                         {"@Fecha_Declaracion", GetBusinessDay(Month, Convert.ToInt32(Year)) },
                         {"@Autor", "InfoSAT" },
                         {"@Auto", 1 },
@@ -640,7 +648,7 @@ namespace BuzonTributarioCore.BusinessLayer
                         // FHA_CAMBIO column is not read.
                         if (dtDraftDeclarations.Rows[0]["Importe_Autorizado"] == DBNull.Value || Convert.ToDecimal(dtDraftDeclarations.Rows[0]["Importe_Autorizado"]) == 0)
                         {
-                            lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                            lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
                             Dictionary<string, object> parameterUpdateAuth = new Dictionary<string, object>()
                             {
@@ -682,7 +690,7 @@ namespace BuzonTributarioCore.BusinessLayer
                                 }
                                 else
                                 {
-                                    lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                                    lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                     
                                     var detDeclaracion = new Dictionary<string, object>
                                     {
@@ -699,7 +707,7 @@ namespace BuzonTributarioCore.BusinessLayer
                                     {
                                         {"@IdDeclaracion",idDeclaracion },
                                         {"@RequerimientoTipo","REQ1" },
-                                        { "@Fecha_Requerimiento", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss")},
+                                        { "@Fecha_Requerimiento", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")},
                                         { "@Fecha_Contestacion", lastUpdedDatetime},
                                         { "@No_Requerimiento", "Requerimiento 1"}
                                     };
@@ -715,7 +723,7 @@ namespace BuzonTributarioCore.BusinessLayer
                             case "Autorizada":
                             case "En Proceso de Pago":
                             case "Autorizada Total":
-                                lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                                lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
                                 //No se ha agregado información del autorizado se agrega
                                 if (dtDraftDeclarations.Rows[0]["Importe_Autorizado"] != DBNull.Value && Convert.ToDecimal(dtDraftDeclarations.Rows[0]["Importe_Autorizado"]) != 0)
@@ -749,7 +757,7 @@ namespace BuzonTributarioCore.BusinessLayer
                                 // updates the status and inserts another REQ1.
                                 var estatusDeclaracionReq = "02";
 
-                                lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                                lastUpdedDatetime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                 var paraDetDeclaracion = new Dictionary<string, object>()
                                     {
                                         {"@IdDeclaracion", idDeclaracion},
@@ -779,7 +787,7 @@ namespace BuzonTributarioCore.BusinessLayer
                             case "Pagada":
 
                                 // Only status "06" counts as paid here. The paid amount and the
-                                // payment date are not stored.
+                                // payment date are stored with the status.
                                 if (dtDraftDeclarations != null && dtDraftDeclarations.Rows.Count > 0 && Convert.ToString(dtDraftDeclarations.Rows[0]["NombreCorto"]) == "06")
                                 {
                                     continue;
@@ -790,6 +798,8 @@ namespace BuzonTributarioCore.BusinessLayer
                                     {
                                         {"@IdDeclaracion", idDeclaracion},
                                         {"@No_Documento", No_Documento},
+                                        {"@Importe_Recibido",drTramite["MontoPagado"] },
+                                        {"@Fecha_Recibido", drTramite["FechaPago"] },
                                         {"@Estatus_Declaracion", "06"}
                                     };
 
