@@ -616,6 +616,11 @@ public class CLS_Execute
                 d2.IsHistoric = true;
                 d2.TimeOut = int.Parse(arguments[1]);
                 d2.Start();
+
+                if (!String.IsNullOrEmpty(d.ErrorMessage))
+                    throw new Exception(d.ErrorMessage);
+                if (!String.IsNullOrEmpty(d2.ErrorMessage))
+                    throw new Exception(d2.ErrorMessage);
             }
             else
             {
@@ -630,6 +635,11 @@ public class CLS_Execute
                 d2.Ejercicio = int.Parse(arguments[0].Trim());
                 d2.TimeOut = int.Parse(arguments[1].Trim());
                 d2.Start();
+
+                if (!String.IsNullOrEmpty(d.ErrorMessage))
+                    throw new Exception(d.ErrorMessage);
+                if (!String.IsNullOrEmpty(d2.ErrorMessage))
+                    throw new Exception(d2.ErrorMessage);
             }
         }
         catch (Exception ex)
@@ -663,6 +673,11 @@ public class CLS_Execute
                 d2.IsHistoric = true;
                 d2.TimeOut = int.Parse(arguments[1]);
                 d2.Start();
+
+                if (!String.IsNullOrEmpty(d.ErrorMessage))
+                    throw new Exception(d.ErrorMessage);
+                if (!String.IsNullOrEmpty(d2.ErrorMessage))
+                    throw new Exception(d2.ErrorMessage);
             }
             else
             {
@@ -677,6 +692,11 @@ public class CLS_Execute
                 d2.Ejercicio = int.Parse(arguments[0].Trim());
                 d2.TimeOut = int.Parse(arguments[1].Trim());
                 d2.Start();
+
+                if (!String.IsNullOrEmpty(d.ErrorMessage))
+                    throw new Exception(d.ErrorMessage);
+                if (!String.IsNullOrEmpty(d2.ErrorMessage))
+                    throw new Exception(d2.ErrorMessage);
             }
         }
         catch (Exception ex)
@@ -709,6 +729,11 @@ public class CLS_Execute
                 d2.IsHistoric = true;
                 d2.TimeOut = int.Parse(arguments[1]);
                 d2.Start();
+
+                if (!String.IsNullOrEmpty(d.ErrorMessage))
+                    throw new Exception(d.ErrorMessage);
+                if (!String.IsNullOrEmpty(d2.ErrorMessage))
+                    throw new Exception(d2.ErrorMessage);
             }
             else
             {
@@ -723,6 +748,11 @@ public class CLS_Execute
                 d2.Ejercicio = int.Parse(arguments[0].Trim());
                 d2.TimeOut = int.Parse(arguments[1].Trim());
                 d2.Start();
+
+                if (!String.IsNullOrEmpty(d.ErrorMessage))
+                    throw new Exception(d.ErrorMessage);
+                if (!String.IsNullOrEmpty(d2.ErrorMessage))
+                    throw new Exception(d2.ErrorMessage);
             }
         }
         catch (Exception ex)
@@ -755,6 +785,11 @@ public class CLS_Execute
                 d2.IsHistoric = true;
                 d2.TimeOut = int.Parse(arguments[1]);
                 d2.Start();
+
+                if (!String.IsNullOrEmpty(d.ErrorMessage))
+                    throw new Exception(d.ErrorMessage);
+                if (!String.IsNullOrEmpty(d2.ErrorMessage))
+                    throw new Exception(d2.ErrorMessage);
             }
             else
             {
@@ -769,6 +804,11 @@ public class CLS_Execute
                 d2.Ejercicio = int.Parse(arguments[0].Trim());
                 d2.TimeOut = int.Parse(arguments[1].Trim());
                 d2.Start();
+
+                if (!String.IsNullOrEmpty(d.ErrorMessage))
+                    throw new Exception(d.ErrorMessage);
+                if (!String.IsNullOrEmpty(d2.ErrorMessage))
+                    throw new Exception(d2.ErrorMessage);
             }
         }
         catch (Exception ex)
