@@ -72,6 +72,7 @@ namespace BuzonTributarioCore.Classes
             {
                 IsFinished = false;
                 currentStep = Steps.InitialPage;
+                attempsLogin = 0;
                 // The first completed load runs PerformInitialStep, which loads this same page
                 // again, so sign-in only starts on the second load.
                 HideWebBrowser.Navigate(Links.LoginPage);
@@ -128,10 +129,11 @@ namespace BuzonTributarioCore.Classes
 
                     // FolioSAT is the value of the fourth single-quoted string in the row markup,
                     // or empty when there are fewer than four.
+                    var folioMatches = Regex.Matches(itemRow.OuterHtml, "'([^']*)'|\'([^']*)'");
                     var entity = new CLS_Comunicado_Info
                     {
                         FechaRecuperacion = DateTime.Now,
-                        FolioSAT = Regex.Matches(itemRow.OuterHtml, "'([^']*)'|\'([^']*)'")?[3]?.Groups[1]?.Value?.Trim() ?? "",
+                        FolioSAT = folioMatches.Count > 3 ? (folioMatches[3].Groups[1]?.Value?.Trim() ?? "") : "",
                         Encabezado = itemRow.InnerText?.Trim(),
                         Contenido = itemDetailRow.InnerText?.Trim(),
                         ContenidoHtml = itemDetailRow.InnerHtml?.Trim(),
@@ -145,7 +147,7 @@ namespace BuzonTributarioCore.Classes
                     if (!OnlySearch)
                     { 
                         // A notice counts as new by its FolioSAT; a notice already stored only
-                        // gets its read-detection date refreshed when it now shows as read.
+                        // gets its read-detection date set the first time it shows as read.
                         if (!bal.Exists(entity.FolioSAT))
                         { 
                             entity.Acuse = ExtractAttachment(itemDetailRow.OuterHtml, entity.FolioSAT);
@@ -168,8 +170,11 @@ namespace BuzonTributarioCore.Classes
                         else if (entity.Leido)
                         {
                             var bd = bal.GetEntityObject(entity.FolioSAT);
-                            bd.FechaDeteccionLectura = DateTime.Now;
-                            bal.Save(bd);
+                            if (bd.FechaDeteccionLectura == default)
+                            {
+                                bd.FechaDeteccionLectura = DateTime.Now;
+                                bal.Save(bd);
+                            }
                         }
                     }
                     Comunicados.Add(entity);
