@@ -72,6 +72,7 @@ namespace BuzonTributarioCore.Classes
             {
                 IsFinished = false;
                 currentStep = Steps.InitialPage;
+                attempsLogin = 0;
                 HideWebBrowser.Navigate("https://login.siat.sat.gob.mx/nidp/idff/sso?id=mat-ptsc-totp_Aviso&sid=0");
                 if (WaitForFinish)
                 {
