@@ -382,6 +382,7 @@ namespace BuzonTributarioCore.Classes
                 {
                     // Logs out of the portal on error, unless already on the logout step, to avoid
                     // a loop on a failing logout page. ProcessError still runs in both cases.
+                    this.currentStep = Steps.Logout;
                     HideWebBrowser.Navigate(Links.LogoutPage);
                 }
                 ProcessError($"SATWebBrowser_DocumentCompleted: {ex.Message}");
