@@ -256,8 +256,8 @@ namespace BuzonTributarioCore.Classes
             {
                 // A true flag advances to the next return type; once the type combo runs out, the
                 // year is incremented and the index reset to -1 so the first type is selected
-                // again. Recursion stops because the year check below ends the run after the
-                // current year.
+                // again. Recursion stops because the year checks end the run after the current
+                // year.
                 if (needChangeDeclaration)
                 {
                     currentDeclarationIndex++;
@@ -271,6 +271,13 @@ namespace BuzonTributarioCore.Classes
                     {
                         ejercicio++;
                         currentDeclarationIndex = -1;
+                        if (ejercicio > DateTime.Now.Year)
+                        {
+                            ProgressChanged("Declaración anual", "Cerrando sesión.");
+                            CurrentStep = Steps.LogOut;
+                            HideWebBrowser.Navigate(Links.LogOut);
+                            return false;
+                        }
                         return SelectOptions();
                     }
                     t.SetAttribute("selected", "true");
