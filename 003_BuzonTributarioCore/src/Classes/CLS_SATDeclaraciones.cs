@@ -283,7 +283,7 @@ namespace BuzonTributarioCore.Classes
                     var declarationNextLink = HideWebBrowser.Document.GetElementById($"MainContent_wucConsultasDeclaracion_gvDeclaraciones_lbtnNumOp_{currentDocumentIndex}");
                     // A missing link converts "0"; the null check below handles that case before
                     // the value is used.
-                    var NoOperation = Convert.ToInt32(declarationNextLink?.InnerText?.Trim() ?? "0");
+                    var NoOperation = Convert.ToInt64(declarationNextLink?.InnerText?.Trim() ?? "0");
 
                     if (declarationNextLink == null)
                     {
@@ -359,10 +359,10 @@ namespace BuzonTributarioCore.Classes
                     Wait(3);
 
                     // When the year is not offered, CheckForCurrentExercise has already navigated
-                    // to logout, so the loop stops without navigating again.
+                    // to logout, so the method returns without navigating again.
                     if (!CheckForCurrentExercise())
                     {
-                        break;
+                        return;
                     }
 
                     int currentTaxTypeIndex = 1;
@@ -548,7 +548,7 @@ namespace BuzonTributarioCore.Classes
                         continue;
                     }
 
-                    var noOperation = Convert.ToInt32(row.Children[0]?.InnerText?.Trim() ?? "0");
+                    var noOperation = Convert.ToInt64(row.Children[0]?.InnerText?.Trim() ?? "0");
                     var obligacionInfo = obligacionBAL.GetEntityObject((long)noOperation,Concept);
                     if (obligacionInfo == null)
                     {
@@ -1010,6 +1010,7 @@ namespace BuzonTributarioCore.Classes
                 // so a failure while logging out does not start another logout.
                 if (CurrentStep != Steps.LogOut)
                 {
+                    CurrentStep = Steps.LogOut;
                     HideWebBrowser.Navigate("https://loginda.siat.sat.gob.mx/nidp/app/plogout");
                 }
 
