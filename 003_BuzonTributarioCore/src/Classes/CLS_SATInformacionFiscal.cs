@@ -412,9 +412,10 @@ namespace BuzonTributarioCore.Classes
         {
             try
             {
-                // If the table is missing, table is null and the foreach throws. GetObligaciones
-                // checks for this case, but this method does not.
+                // If the table is missing, table is null and the method returns without reading
+                // rows, as GetObligaciones does.
                 var table = HideWebBrowser.Document.GetElementById(Controls.TaxProfile.RegimesTable)?.GetElementsByTagName("tr");
+                if (table == null || table.Count == 0) { return; }
                 foreach (HtmlElement row in table)
                 {
                     if (row.Children[0].InnerText.Trim() == "Regímenes") { continue; }
@@ -453,6 +454,7 @@ namespace BuzonTributarioCore.Classes
             try
             {
                 var table = HideWebBrowser.Document.GetElementById(Controls.TaxProfile.EconomicActivitiesTable)?.GetElementsByTagName("tr");
+                if (table == null || table.Count == 0) { return; }
                 foreach (HtmlElement row in table)
                 {
                     if (row.Children[0].InnerText.Trim() == "Actividades económicas") { continue; }
@@ -463,10 +465,10 @@ namespace BuzonTributarioCore.Classes
                     {
                         if(actividadEconomica.FechaBaja == DateTime.MinValue && option == "Historica")
                         {
-                            // For an existing activity the end date is read from column 4. For a
-                            // new one it is read from column 2, and the percentage comes from
-                            // column 3 on the historical view or column 2 otherwise.
-                            actividadEconomica.FechaBaja = DateTime.ParseExact(row.Children[4]?.InnerText?.Trim(), "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                            // For an existing activity the end date is read from column 2, as for
+                            // a new one, and the percentage comes from column 3 on the historical
+                            // view or column 2 otherwise.
+                            actividadEconomica.FechaBaja = DateTime.ParseExact(row.Children[2]?.InnerText?.Trim(), "yyyy-MM-dd", CultureInfo.InvariantCulture);
                             actividadEconomicaBAL.Save(actividadEconomica);
                         }
                     }
@@ -564,6 +566,7 @@ namespace BuzonTributarioCore.Classes
             try
             {
                 var table = HideWebBrowser.Document.GetElementById(Controls.ComplementaryData.ComplementaryTable)?.GetElementsByTagName("tr");
+                if (table == null || table.Count == 0) { return; }
                 foreach (HtmlElement row in table)
                 {
                     // Skips the header row, which holds the table title.
