@@ -89,6 +89,7 @@ namespace BuzonTributarioCore.Classes
                 // These fields must be reset before Navigate, because every DocumentCompleted from
                 // here on is dispatched on currentStep.
                 IsFinished = false;
+                attempsLogin = 0;
                 currentStep = Steps.InitialPage;
                 HideWebBrowser.Navigate(Links.LoginPage);
 
@@ -227,7 +228,16 @@ namespace BuzonTributarioCore.Classes
                     CLS_Notificacion_Info existing = notificacionBAL.GetEntityObjectByFolioAdministrativo(notificacion.FolioAdministrativo);
 
                     if (existing != null)
+                    {
+                        if (Leido && !existing.Leido)
+                        {
+                            existing.Leido = true;
+                            existing.FechaDeteccionLectura = notificacion.FechaDeteccionLectura;
+                            notificacionBAL.Save(existing);
+                        }
+
                         notificacion = existing;
+                    }
                     else
                         notificacion.Id = notificacionBAL.Save(notificacion);
 
@@ -340,9 +350,10 @@ namespace BuzonTributarioCore.Classes
                 client.DownloadDataCompleted += (s, e) =>
                 {
                     isDownloading = false;
-                    // e.Result throws if the download failed or was cancelled. That exception is
-                    // raised on the completion callback, not in this method.
-                    data = e.Result;
+                    // e.Result throws if the download failed or was cancelled, so it is read only
+                    // after a success; otherwise data stays null and callers skip the file.
+                    if (e.Error == null && !e.Cancelled)
+                        data = e.Result;
                 };
 
                 client.DownloadDataAsync(new Uri(url));
