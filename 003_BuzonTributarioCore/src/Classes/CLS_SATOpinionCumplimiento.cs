@@ -164,10 +164,9 @@ namespace BuzonTributarioCore.Classes
 
                 RedirectToEfirma();
 
-                // This loop has no upper bound. If the redirect never reaches LoginPage, the run
-                // hangs until the exit timer fires, or forever when there is no timer.
-                while (_webView.Url != Links.LoginPage)
-                    Wait(1);
+                // This waits up to 60 one-second polls for LoginPage. EFirmaLogin reloads the
+                // login page itself when the token field is missing.
+                WaitRedirectedToUrl(Links.LoginPage, 60);
 
                 EFirmaLogin();
 
@@ -332,7 +331,7 @@ namespace BuzonTributarioCore.Classes
                     throw new Exception("Acceso denegado");
 
                 // This waits up to 120 seconds for DownloadCompleted. If the download never
-                // finishes, the loop ends without an error and SavePdf simply returns.
+                // finishes, the loop ends without an error and SavePdf raises it.
                 for (int i = 0; (_fileDownloaded == false && i < 120); i++)
                     Wait(1);
             }
@@ -346,9 +345,9 @@ namespace BuzonTributarioCore.Classes
         {
             try
             {
-                // With no downloaded file, nothing is written to the database.
-                if (!_fileDownloaded) { return; }
-                if (!File.Exists(_fileFullPath)) { return; }
+                // With no downloaded file, nothing is written to the database and an error is raised.
+                if (!_fileDownloaded || !File.Exists(_fileFullPath))
+                    throw new Exception("No se descargó el archivo pdf.");
 
                 CLS_OpinionCumplimiento_BAL opinionBal = new CLS_OpinionCumplimiento_BAL();
 
