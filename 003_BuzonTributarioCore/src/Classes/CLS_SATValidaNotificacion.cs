@@ -165,8 +165,8 @@ namespace BuzonTributarioCore.Classes
         {
             try
             {
-                // Blocks until either the result field or a message appears; there is no time
-                // limit.
+                // Blocks until either the result field or a message appears, or until the
+                // configured TimeOut (in minutes, as in Start) runs out when one is set.
                 WaitForLoadResult();
 
                 var resultValida = HideWebBrowser.Document.GetElementById(Controls.AutoridadNotificaValidInput)?.GetAttribute("value") ?? "";
@@ -204,9 +204,11 @@ namespace BuzonTributarioCore.Classes
         {
             var RFC = HideWebBrowser.Document.GetElementById(Controls.RfcValidInput);
             var mensajes = HideWebBrowser.Document.GetElementById(Controls.MessageValidaDiv);
-            while (RFC == null && string.IsNullOrEmpty(mensajes?.InnerText))
+            var waited = 0;
+            while (RFC == null && string.IsNullOrEmpty(mensajes?.InnerText) && (TimeOut <= 0 || waited < TimeOut * 60))
             {
                 Wait(1);
+                waited++;
                 RFC = HideWebBrowser.Document.GetElementById(Controls.RfcValidInput);
                 mensajes = HideWebBrowser.Document.GetElementById(Controls.MessageValidaDiv);
             }
