@@ -30,8 +30,11 @@ namespace BuzonTributarioCore.Classes
 
         protected abstract void SATWebBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e);
 
+        private bool ownsBrowser;
+
         public CLS_WebBrowser()
         {
+            ownsBrowser = true;
             HideWebBrowser = new WebBrowser { ScriptErrorsSuppressed = true };
             HideWebBrowser.DocumentCompleted += SATWebBrowser_DocumentCompleted;
         }
@@ -45,14 +48,15 @@ namespace BuzonTributarioCore.Classes
         }
 
         /// <summary>
-        /// The browser is disposed here, so an instance cannot be started again after it finishes
-        /// or is stopped.
+        /// An owned browser is disposed here, so such an instance cannot be started again after it finishes
+        /// or is stopped; a supplied browser stays with its caller.
         /// </summary>
         protected virtual void ProcessFinished()
         {
             IsFinished = true;
             OnFinished?.Invoke(this, new EventArgs());
-            HideWebBrowser.Dispose();
+            if (ownsBrowser)
+                HideWebBrowser.Dispose();
         }
 
         protected virtual void ProcessError(string Error)
