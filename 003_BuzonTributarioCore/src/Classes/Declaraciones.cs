@@ -473,12 +473,12 @@ namespace BuzonTributarioCore.Classes
                         btnBuscarConceptos?.InvokeMember("Click");
                         Wait(1);
                         var div = HideWebBrowser.Document.GetElementById(Controls.Obligatorias.ContainerCheckConcepts);
-                        // An empty concept list ends the whole loop over types, not just this
-                        // type.
+                        // An empty concept list skips only this type and moves on to the next
+                        // one.
                         if (div.Children.Count > 0 == false)
                         {
                             index++;
-                            break;
+                            continue;
                         }
                         var inputCollecion = div.GetElementsByTagName("input");
                         var labelCollection = div.GetElementsByTagName("label");
@@ -510,6 +510,11 @@ namespace BuzonTributarioCore.Classes
                         Ejercicio--;
                         CurrentStep = Steps.OnObligaciones;
                         HideWebBrowser.Navigate(Links.Obligatorias.ObligatoriaPage);
+                    }
+                    else if (CurrentStep != Steps.LogOut)
+                    {
+                        CurrentStep = Steps.LogOut;
+                        HideWebBrowser.Navigate(Links.Declaraciones.LogOut);
                     }
                 
             }
@@ -625,7 +630,7 @@ namespace BuzonTributarioCore.Classes
                     };
                     // The download link is the first anchor in the first cell. A cell without one
                     // gives null, and then only the record is saved.
-                    HtmlElement LinkElement = row.Children[0]?.GetElementsByTagName("a")?[0];
+                    HtmlElement LinkElement = row.Children[0]?.GetElementsByTagName("a")?.Cast<HtmlElement>().FirstOrDefault();
                     ProgressChanged("Descargando documento", Concept ?? "");
 
                     this.DownloadAndSaveDeclarationDetail(_entity, LinkElement);
@@ -1071,6 +1076,7 @@ namespace BuzonTributarioCore.Classes
                 // logout itself failed.
                 if (CurrentStep != Steps.LogOut)
                 {
+                    CurrentStep = Steps.LogOut;
                     this.HideWebBrowser.Navigate(Links.Declaraciones.LogOut);
                 }
                 this.ProcessError(string.Format("SATWebBrowser_DocumentCompleted: {0}", ex.Message));
@@ -1080,8 +1086,8 @@ namespace BuzonTributarioCore.Classes
         private int _currentYearIndex;
         private int _currentStatusIndex;
         /// <summary>
-        /// The procedures are read through a separate EO.WebBrowser view that is created once and
-        /// reused across calls. It is disposed only after the logout.
+        /// The procedures are read through a separate EO.WebBrowser view that is created when
+        /// needed and reused across calls. It is disposed only after the logout.
         /// </summary>
         private EO.WebBrowser.WebView _satWebView;
 
@@ -1187,6 +1193,7 @@ namespace BuzonTributarioCore.Classes
                 _satWebView.LoadUrlAndWait(Links.Tramites.LogOut);
                 _satWebView.ThreadRunner.Dispose();
                 _satWebView.Dispose();
+                _satWebView = null;
                 ProgressChanged("Tramites", "Cerrando sesión.");
                 //Logout finishes the process with ProcessFinished();
                 this.PerformLogOut();
