@@ -103,7 +103,7 @@ namespace BuzonTributarioCore.DataLayer
             {
                 foreach (int index in primaryKeys)
                 {
-                    primaryKeySQLSentence += schema.Rows[index]["ColumnName"].ToString() + ", ";
+                    primaryKeySQLSentence += "[" + schema.Columns[index].ColumnName.Replace("]", "]]") + "], ";
                 }
             }
             else
@@ -147,9 +147,9 @@ namespace BuzonTributarioCore.DataLayer
             switch (type.ToString())
             {
                 case "System.String":
-                    // DataColumn.MaxLength is -1 when unset, which gives VARCHAR(255). A length of
+                    // DataColumn.MaxLength is -1 when unset, which gives VARCHAR(MAX). A length of
                     // 50 gives VARCHAR(50), and 9000 gives VARCHAR(MAX).
-                    return "VARCHAR(" + (columnSize == -1 ? "255" : columnSize > 8000 ? "MAX" : columnSize.ToString()) + ")";
+                    return "VARCHAR(" + (columnSize == -1 ? "MAX" : columnSize > 8000 ? "MAX" : columnSize.ToString()) + ")";
                 case "System.Decimal":
                     if (numericScale > 0)
                         return "REAL";
