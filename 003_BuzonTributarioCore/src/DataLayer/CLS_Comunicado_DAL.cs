@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Text;
 using BuzonTributarioCore.EntityObjects;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
@@ -178,7 +179,7 @@ namespace BuzonTributarioCore.DataLayer
                     string sqlCmd = GetCommuniquesAndCfdiScript();
                     // BETWEEN includes both ends. Dates are written as "yyyy-MM-dd HH:mm:ss"; for
                     // example, 2 March 2021 at 14:05 becomes '2021-03-02 14:05:00'.
-                    sqlCmd += $"WHERE T1.NUM_DOC > 0 AND T1.{nameof(CLS_Comunicado_Info.FechaRecuperacion)} BETWEEN '{StartDate.ToString("yyyy-MM-dd HH:mm:ss")}' AND '{EndDate.ToString("yyyy-MM-dd HH:mm:ss")}' ";
+                    sqlCmd += $"WHERE T1.NUM_DOC > 0 AND convert(datetime, T1.{nameof(CLS_Comunicado_Info.FechaRecuperacion)}, 103) BETWEEN convert(datetime, '{StartDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)}', 120) AND convert(datetime, '{EndDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)}', 120) ";
                     // Sorting is by ascending Prioridad, so 0 (low) comes first, then by Total
                     // from largest to smallest within each priority.
                     sqlCmd += "ORDER BY Prioridad, Total DESC";

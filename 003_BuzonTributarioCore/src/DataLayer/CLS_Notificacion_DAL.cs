@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using BuzonTributarioCore.EntityObjects;
 using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer;
@@ -208,7 +209,7 @@ namespace BuzonTributarioCore.DataLayer
                 // Both bounds are inclusive and are written as yyyy-MM-dd HH:mm:ss literals. To
                 // get a whole final day, EndDate must carry the time 23:59:59, since a midnight
                 // EndDate leaves out the rest of that day.
-                var dt = SqlHelper.ExecuteDatatable($@"SELECT * FROM {headerTableName} WHERE NUM_DOC > 0 AND {nameof(CLS_Notificacion_Info.FechaRecuperacion)} BETWEEN '{StartDate:yyyy-MM-dd HH:mm:ss}' AND '{EndDate:yyyy-MM-dd HH:mm:ss}' ORDER BY {nameof(CLS_Notificacion_Info.FechaRecuperacion)} ASC;",ConnectionString);
+                var dt = SqlHelper.ExecuteDatatable($@"SELECT * FROM {headerTableName} WHERE NUM_DOC > 0 AND convert(datetime, {nameof(CLS_Notificacion_Info.FechaRecuperacion)}, 103) BETWEEN convert(datetime, '{StartDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)}', 120) AND convert(datetime, '{EndDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)}', 120) ORDER BY {nameof(CLS_Notificacion_Info.FechaRecuperacion)} ASC;",ConnectionString);
 
                 List<CLS_Notificacion_Info> lstObjects = null;
 
