@@ -330,7 +330,6 @@ namespace BuzonTributarioCore.DataLayer
                         new CLS_FieldValues("FolioAdministrativo", notificacionInfo.FolioAdministrativo, ModEnums.FieldType.text),
                         new CLS_FieldValues("AutoridadEmisora", notificacionInfo.AutoridadEmisora, ModEnums.FieldType.text),
                         new CLS_FieldValues("ActoAdministrativo", notificacionInfo.ActoAdministrativo, ModEnums.FieldType.text),
-                        new CLS_FieldValues("FechaNotificacion", notificacionInfo.FechaNotificacion.ToString(), ModEnums.FieldType.DateTime),
                         new CLS_FieldValues("Prioridad", ((int)notificacionInfo.Prioridad).ToString(), ModEnums.FieldType.Numeric),
                         new CLS_FieldValues("RFCEmpresa", notificacionInfo.RFCEmpresa, ModEnums.FieldType.text),
                         new CLS_FieldValues("Leido", notificacionInfo.Leido ? "1" : "0", ModEnums.FieldType.Numeric),
@@ -342,9 +341,11 @@ namespace BuzonTributarioCore.DataLayer
 
                     var dotList = lstKeyFieldValues; //se crea una lista temporal de datos
 
-                    // FechaNotificacion is always written here even when it is unset, while
-                    // FechaDeteccionLectura is written only when set, so an existing detection
-                    // date is kept when the entity has none.
+                    // FechaNotificacion and FechaDeteccionLectura are written only when set, so an
+                    // existing stored date is kept when the entity has none.
+                    if (notificacionInfo.FechaNotificacion != DateTime.MinValue)
+                        dotList.Add(new CLS_FieldValues("FechaNotificacion", notificacionInfo.FechaNotificacion.ToString(), ModEnums.FieldType.DateTime));
+
                     if (notificacionInfo.FechaDeteccionLectura != DateTime.MinValue)
                         dotList.Add(new CLS_FieldValues("FechaDeteccionLectura", notificacionInfo.FechaDeteccionLectura.ToString(), ModEnums.FieldType.DateTime));
 
