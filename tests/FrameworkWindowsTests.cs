@@ -13,7 +13,7 @@ using Xunit;
 
 namespace BuzonTributario.Tests
 {
-    /// <summary>The framework windows the menu opens (BTF, BTAF, BTY) from the program's main window.</summary>
+    /// <summary>The framework windows the menu opens (BTF, BTAF, BTAB, BTY) from the program's main window.</summary>
     public class FrameworkWindowsTests : IDisposable
     {
         private readonly TestDatabase db = new TestDatabase();
@@ -80,6 +80,25 @@ namespace BuzonTributario.Tests
                 Assert.Equal("Reporte General", window.Text);
                 Assert.Equal(2, Grid(window).DataRowCount);
                 Assert.Equal(("K_0", "Indicador K_1"), (Grid(window).GetRowCellValue(0, "CLAVE"), Grid(window).GetRowCellValue(1, "INDICADOR")));
+            }
+        }
+
+        [Fact]
+        public void TramitesDashboard_CountsTheDaysFromTheDeclarationToTheRequestAndToItsPayment()
+        {
+            new BalBooks(new CLS_Declaracion_BAL().GetBookStructure("BuzonTributario"), new CLS_TramiteDevolucionCompensacion_BAL().GetBookStructure("BuzonTributario"));
+            new CLS_TramiteDevolucionCompensacion_BAL().GetOrCreateDashboardTramites();
+            new CLS_Declaracion_BAL().Save(new CLS_Declaracion_Info { TipoDeclaracion = "Normal", Ejercicio = 2024, Periodo = "Enero", FechaPresentacion = new DateTime(2024, 2, 17), NoOperacion = 1, SaldoFavor = 1000 });
+            var tramite = new CLS_TramiteDevolucionCompensacion_Info { NumeroControl = "DC1", Estatus = "Pagada", Ejercicio = 2024, Periodo = "Enero", FechaPresentacion = new DateTime(2024, 3, 28), MontoDevolver = 1000, FechaPago = new DateTime(2024, 5, 7) };
+            tramite.Id = new CLS_TramiteDevolucionCompensacion_BAL().Save(tramite);
+            new CLS_TramiteDevolucionCompensacion_DAL().UpdateFechaPagoAndMontoPagado(tramite);
+
+            using (var main = new MainMenuForm())
+            {
+                main.Show();
+                Run(main, "BTAB");
+                GridView grid = Grid(main.MdiChildren.Single());
+                Assert.Equal((40, 40), (Convert.ToInt32(grid.GetRowCellValue(0, "CICLOPRESENTACION")), Convert.ToInt32(grid.GetRowCellValue(0, "CICLORECUPERACION"))));
             }
         }
 

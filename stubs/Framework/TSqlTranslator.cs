@@ -43,12 +43,7 @@ namespace LORVAVEX.EVRERA.DataAccess
             code = Regex.Replace(code, $@"\+\s*(?={Mark})|(?<={Mark}\d+{Mark})\s*\+", " || ");
             code = RewriteCalls(code, "CONVERT", args => args.Count >= 2 && Regex.IsMatch(args[0], @"^\s*date(time)?\s*$", Options) ? $"conv103({args[1]})" : null);
             code = RewriteCalls(code, "CAST", args => args.Count == 1 && Regex.IsMatch(args[0], @"\s+AS\s+DATE\s*$", Options) ? $"date({Regex.Replace(args[0], @"\s+AS\s+DATE\s*$", "", Options)})" : null);
-            code = RewriteCalls(code, "DATEPART", args =>
-            {
-                if (args.Count != 2) return null;
-                Match diff = Regex.Match(args[1], @"^\s*\(\s*([\w\.\[\]]+)\s*-\s*([\w\.\[\]]+)\s*\)\s*$");
-                return diff.Success ? $"datepart_diff('{args[0].Trim()}', {diff.Groups[1].Value}, {diff.Groups[2].Value})" : $"datepart('{args[0].Trim()}', {args[1]})";
-            });
+            code = RewriteCalls(code, "DATEDIFF", args => args.Count == 3 ? $"datediff('{args[0].Trim()}', {args[1]}, {args[2]})" : null);
             databases = attached.Distinct(StringComparer.OrdinalIgnoreCase).ToList();
 
             // A batch with variables or a transaction: its TRAN/TRY wrappers and CATCH block go (each statement commits alone) and a statement
@@ -151,20 +146,15 @@ namespace LORVAVEX.EVRERA.DataAccess
             public override object Invoke(object[] args) => ToDate(args[0])?.ToString("yyyy-MM-dd HH:mm:ss") ?? (object)DBNull.Value;
         }
 
-        [SqliteFunction(Name = "datepart", Arguments = 2, FuncType = FunctionType.Scalar)]
-        public class DatePart : SqliteFunction
-        {
-            public override object Invoke(object[] args) => Part(args[0].ToString(), ToDate(args[1]));
-        }
-
-        /// <summary>DATEPART(unit, a - b): SQL Server subtracts datetimes as an offset from 1900-01-01.</summary>
-        [SqliteFunction(Name = "datepart_diff", Arguments = 3, FuncType = FunctionType.Scalar)]
-        public class DatePartDiff : SqliteFunction
+        /// <summary>DATEDIFF(DD, a, b): the days from a to b, counted by date as SQL Server counts day boundaries (days are the only unit used).</summary>
+        [SqliteFunction(Name = "datediff", Arguments = 3, FuncType = FunctionType.Scalar)]
+        public class DateDiff : SqliteFunction
         {
             public override object Invoke(object[] args)
             {
+                if (!Regex.IsMatch(args[0].ToString(), "^(DD|D|DAY)$", RegexOptions.IgnoreCase)) throw new ArgumentException("DATEDIFF: " + args[0]);
                 DateTime? a = ToDate(args[1]), b = ToDate(args[2]);
-                return a == null || b == null ? DBNull.Value : Part(args[0].ToString(), new DateTime(1900, 1, 1) + (a.Value - b.Value));
+                return a == null || b == null ? DBNull.Value : (object)(int)(b.Value.Date - a.Value.Date).TotalDays;
             }
         }
 

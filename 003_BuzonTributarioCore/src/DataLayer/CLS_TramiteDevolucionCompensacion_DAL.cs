@@ -157,10 +157,10 @@ namespace BuzonTributarioCore.DataLayer
                     new CLS_FieldValues("Estatus", TramiteDevolucionCompensacionInfo.Estatus, ModEnums.FieldType.Text)
                 };
 
-                // Only payment date, amount and status are sent, with no detail rows. Unlike
-                // Update, this overload is not given ConnectionString, and a null argument
+                // Only payment date, amount and status are sent, with no detail rows. As in
+                // Update, ConnectionString is passed, and a null argument
                 // surfaces as a NullReferenceException wrapped with the prefix "Insert: ".
-                return Functions.UpdateinBook(CLS_TramiteDevolucionCompensacion_DAL.BookName, headerFields, null, TramiteDevolucionCompensacionInfo.Id);
+                return Functions.UpdateinBook(CLS_TramiteDevolucionCompensacion_DAL.BookName, headerFields, null, TramiteDevolucionCompensacionInfo.Id, ConnectionString);
             }
             catch (Exception ex)
             {
@@ -690,11 +690,9 @@ namespace BuzonTributarioCore.DataLayer
                 // each call, so a missing book gives an empty table name in the script rather than
                 // an error here.
                 sb.AppendFormat("SELECT T.{0}, D.{1},T.{2} AS EJERCICIO,T.{3} AS PERIODO,D.{4} FECHADECLARACION,T.{5} FECHATRAMITE, T.{6} AS FECHAPAGO, \n", "NUM_DOC", "NUM_DOC", "Ejercicio", "Periodo", "FechaPresentacion","FechaPresentacion", "FechaPago");
-                // DATEPART(DD, a - b) takes the day-of-month of the datetime difference, not a
-                // plain day count. A 3-day gap gives 1900-01-04, so the result is 4, and gaps of
-                // 31 days or more wrap around.
-                sb.AppendFormat("DATEPART(DD,(T.{0} - D.{1})) AS CICLOPRESENTACION, \n", "FechaPresentacion", "FechaPresentacion");
-                sb.AppendFormat("DATEPART(DD,(T.{0} - T.{1})) AS CICLORECUPERACION, \n", "FechaPago", "FechaPresentacion");
+                // DATEDIFF(DD, b, a) gives the plain number of days from b to a.
+                sb.AppendFormat("DATEDIFF(DD, D.{1}, T.{0}) AS CICLOPRESENTACION, \n", "FechaPresentacion", "FechaPresentacion");
+                sb.AppendFormat("DATEDIFF(DD, T.{1}, T.{0}) AS CICLORECUPERACION, \n", "FechaPago", "FechaPresentacion");
                 sb.AppendFormat("D.{0} AS SALDOFAVOR,D.{1} AS SALDOCARGO,T.{2} AS MONTODEVOLVER,T.{3} AS MONTOPAGADO,M.NUMEROMES \n", "SaldoFavor", "SaldoCargo", "MontoDevolver", "MontoPagado");
                 sb.AppendFormat("FROM {0} AS T \n", headerTable);
                 sb.AppendFormat("LEFT JOIN {0} AS M ", mesesTable);
