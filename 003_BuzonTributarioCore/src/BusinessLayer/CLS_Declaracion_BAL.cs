@@ -1090,7 +1090,7 @@ namespace BuzonTributarioCore.BusinessLayer
         /// <summary>
         /// Esta función se encarga de agregar saltos de línea y cambiar la línea por "=",
         /// usado para formatear campos con etiquetas separadas.
-        /// <para>Emplea el método FormatTextPattern para hacer coincidir los saltos de questa en caso de que los hubiera,
+        /// <para>Emplea el método FormatTextPattern para hacer coincidir los saltos de línea en caso de que los hubiera,
         /// pero esta función no reemplaza los saltos de línea.</para>
         /// </summary>
         /// <param name="Text">El texto en RAW, tal y como lo regresa PdfDocumentProcessor</param>
@@ -1159,11 +1159,11 @@ namespace BuzonTributarioCore.BusinessLayer
 
         private string DeleteExtraSpaces(string Text)
         {
-            /// Решаем проблему когда имеется двойная разрыв линии
+            /// Resolvemos el problema cuando hay saltos de línea dobles
             Text = Regex.Replace(Text, "\n{2,}", "\n");
-            /// Решаем проблему когда имеется двойные знаки равно
+            /// Resolvemos el problema cuando hay signos de igual dobles
             Text = Regex.Replace(Text, "={2,}", "=");
-            /// Решаем проблему когда знаки равенства between lines
+            /// Resolvemos el problema cuando hay signos de igual entre líneas
             Text = Regex.Replace(Text, @"=\n^((((?!=|\[).)*))$", "=$1", RegexOptions.Multiline);
             return Text;
         }
@@ -1171,7 +1171,7 @@ namespace BuzonTributarioCore.BusinessLayer
         /// <summary>
         /// Esta función es convertir la sección DETERMINACIÓN DEL IMPUESTO EMPRESARIAL A TASA ÚNICA a formato de tabla
         /// </summary>
-        /// <param name="Text">the texto que contiene la sección a convertir</param>
+        /// <param name="Text">El texto que contiene la sección a convertir</param>
         /// <returns></returns>
         private string FormatEmpresarialTax(string Text)
         {
