@@ -1119,7 +1119,7 @@ namespace BuzonTributarioCore.Classes
 
                     // Clicks the request type at the current index in the combo panel and returns
                     // its text.
-                    string tipoSolicitudTxt = (string)(object)_satWebView.EvalScript($"var SolicitudIndex = document.getElementById('{Controls.Tramites.TypeRequestCombo}').children[0].children[0].children[{_currentRequestTypeIndex}];" +
+                    string tipoSolicitudTxt = (string)_satWebView.EvalScript($"var SolicitudIndex = document.getElementById('{Controls.Tramites.TypeRequestCombo}').children[0].children[0].children[{_currentRequestTypeIndex}];" +
                     $" if ( SolicitudIndex == null ) {{ 'null'; }} else {{ SolicitudIndex.click(); SolicitudIndex.innerText; }}");
                     Wait(3);
                     if (tipoSolicitudTxt == "null")
@@ -1129,7 +1129,7 @@ namespace BuzonTributarioCore.Classes
                     while (true)
                     {
                         
-                        string ejercicioTxt = (string)(object)_satWebView.EvalScript($"var YearIndex = document.getElementById('{Controls.Tramites.YearCombo}').children[0].children[0].children[{_currentYearIndex}];" +
+                        string ejercicioTxt = (string)_satWebView.EvalScript($"var YearIndex = document.getElementById('{Controls.Tramites.YearCombo}').children[0].children[0].children[{_currentYearIndex}];" +
                     $" if ( YearIndex == null ) {{ 'null'; }} else {{ YearIndex.click(); YearIndex.innerText; }}");
                         Wait(3);
                         if (ejercicioTxt == "null")
@@ -1148,13 +1148,13 @@ namespace BuzonTributarioCore.Classes
                             string estatusCmb;
                             if (comboLabel != null)
                             {
-                                estatusCmb = (string)(object)_satWebView.EvalScript($"var typeIndex = document.getElementById('{Controls.Tramites.DivStatusCombo}').children[0].children[0].children[{_currentStatusIndex}];" +
+                                estatusCmb = (string)_satWebView.EvalScript($"var typeIndex = document.getElementById('{Controls.Tramites.DivStatusCombo}').children[0].children[0].children[{_currentStatusIndex}];" +
                                 $"if (typeIndex == null) {{ 'null'; }} else {{ typeIndex.click(); typeIndex.innerText; }}");
 
                             }
                             else
                             {
-                                estatusCmb = (string)(object)_satWebView.EvalScript($"var typeIndex = document.getElementById('{Controls.Tramites.StatusCombo}').children[0].children[0].children[{_currentStatusIndex}];" +
+                                estatusCmb = (string)_satWebView.EvalScript($"var typeIndex = document.getElementById('{Controls.Tramites.StatusCombo}').children[0].children[0].children[{_currentStatusIndex}];" +
                                 $"if (typeIndex == null) {{ 'null'; }} else {{ typeIndex.click(); typeIndex.innerText; }}");
                             }
 
@@ -1212,7 +1212,7 @@ namespace BuzonTributarioCore.Classes
         {
             try
             {
-                string paginationHeaderStr = (string)(object)IEView.EvalScript($"var paginationHeader = document.getElementById('{Controls.Tramites.GridHeader}'); " +
+                string paginationHeaderStr = (string)IEView.EvalScript($"var paginationHeader = document.getElementById('{Controls.Tramites.GridHeader}'); " +
                                                               $"if ( paginationHeader == null ) {{ 'null'; }} else {{ paginationHeader.children[3].innerText; }}");
                 if (paginationHeaderStr == "null")
                 {
