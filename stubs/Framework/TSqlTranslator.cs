@@ -41,7 +41,7 @@ namespace LORVAVEX.EVRERA.DataAccess
             code = Regex.Replace(code, @"\s+COLLATE\s+DATABASE_DEFAULT\b", "", Options);
             code = Regex.Replace(code, @"\b((?:N)?VARCHAR)\s*\(\s*MAX\s*\)", "$1(-1)", Options);
             code = Regex.Replace(code, $@"\+\s*(?={Mark})|(?<={Mark}\d+{Mark})\s*\+", " || ");
-            code = RewriteCalls(code, "CONVERT", args => args.Count >= 2 && Regex.IsMatch(args[0], @"^\s*date(time)?\s*$", Options) ? $"conv103({args[1]})" : null);
+            code = RewriteCalls(code, "CONVERT", args => args.Count >= 2 && Regex.IsMatch(args[0], @"^\s*date(time)?\s*$", Options) ? $"convert_date({args[1]})" : null);
             code = RewriteCalls(code, "CAST", args => args.Count == 1 && Regex.IsMatch(args[0], @"\s+AS\s+DATE\s*$", Options) ? $"date({Regex.Replace(args[0], @"\s+AS\s+DATE\s*$", "", Options)})" : null);
             code = RewriteCalls(code, "DATEDIFF", args => args.Count == 3 ? $"datediff('{args[0].Trim()}', {args[1]}, {args[2]})" : null);
             databases = attached.Distinct(StringComparer.OrdinalIgnoreCase).ToList();
@@ -135,13 +135,13 @@ namespace LORVAVEX.EVRERA.DataAccess
                 case "YY": case "YYYY": case "YEAR": return date.Value.Year;
                 case "MM": case "M": case "MONTH": return date.Value.Month;
                 case "DD": case "D": case "DAY": return date.Value.Day;
-                case "HH": case "HOUR": return date.Value.Hour;
-                default: throw new ArgumentException("DATEPART: " + unit);
+                default: throw new ArgumentException("Date part: " + unit);
             }
         }
 
-        [SqliteFunction(Name = "conv103", Arguments = 1, FuncType = FunctionType.Scalar)]
-        public class Conv103 : SqliteFunction
+        /// <summary>CONVERT(date or datetime, value[, style]): the value as a date, from dd/MM/yyyy text (style 103) or an ISO form (style 120).</summary>
+        [SqliteFunction(Name = "convert_date", Arguments = 1, FuncType = FunctionType.Scalar)]
+        public class ConvertDate : SqliteFunction
         {
             public override object Invoke(object[] args) => ToDate(args[0])?.ToString("yyyy-MM-dd HH:mm:ss") ?? (object)DBNull.Value;
         }
