@@ -428,8 +428,7 @@ namespace BuzonTributarioCore.BusinessLayer
                     // lookup failed. Only errorMessage tells the two cases apart, and the else
                     // branch below relies on that.
                     var projectContacts = GetContactsByFiel(fielInfo, connectionString, out errorMessage);
-                    var communiqueErrorMessage = "";
-                    var projectComunicados = communiqueBAL.GetCommuniquesByFiel(fielInfo, connectionString, out communiqueErrorMessage);
+                    var projectComunicados = communiqueBAL.GetCommuniquesByFiel(fielInfo, connectionString, out _);
                     if (projectContacts != null && projectContacts.Count > 0)
                     {
                         foreach (var contact in projectContacts)

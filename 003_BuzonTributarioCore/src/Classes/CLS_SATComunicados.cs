@@ -133,7 +133,7 @@ namespace BuzonTributarioCore.Classes
                     var entity = new CLS_Comunicado_Info
                     {
                         FechaRecuperacion = DateTime.Now,
-                        FolioSAT = folioMatches.Count > 3 ? (folioMatches[3].Groups[1]?.Value?.Trim() ?? "") : "",
+                        FolioSAT = folioMatches.Count > 3 ? folioMatches[3].Groups[1].Value.Trim() : "",
                         Encabezado = itemRow.InnerText?.Trim(),
                         Contenido = itemDetailRow.InnerText?.Trim(),
                         ContenidoHtml = itemDetailRow.InnerHtml?.Trim(),

@@ -158,8 +158,8 @@ namespace BuzonTributarioCore.DataLayer
                 };
 
                 // Only payment date, amount and status are sent, with no detail rows. As in
-                // Update, ConnectionString is passed, and a null argument
-                // surfaces as a NullReferenceException wrapped with the prefix "Insert: ".
+                // Update, ConnectionString is passed. A null argument surfaces as a
+                // NullReferenceException wrapped with the prefix "Insert: ".
                 return Functions.UpdateinBook(CLS_TramiteDevolucionCompensacion_DAL.BookName, headerFields, null, TramiteDevolucionCompensacionInfo.Id, ConnectionString);
             }
             catch (Exception ex)
