@@ -80,8 +80,8 @@ namespace BuzonTributario.Tests
             Assert.Equal(new[] { "STARTED", "SHOWSPLASH", "SETDATASOURCE", "FINISHED" }, events.Select(e => e.StepCustom).Distinct());
         }
 
-        [Fact]
-        public void SyncDeclarations_WritesTheSemaforoStatusOfEachRequestState()
+        [Theory, InlineData(false), InlineData(true)]
+        public void SyncDeclarations_WritesTheSemaforoStatusOfEachRequestState(bool byMonth)
         {
             Company(1, ("Enero", "Normal", null), ("Febrero", "Normal", "En Revisión"), ("Marzo", "Normal", "Requerida"), ("Abril", "Normal", "Autorizada"),
                        ("Mayo", "Normal", "Pagada"), ("Junio", "Normal", "Negada"), ("Julio", "Normal", null), ("Julio", "Complementaria", "Autorizada"));
@@ -89,9 +89,12 @@ namespace BuzonTributario.Tests
             DataSet data = null;
             bal.LoadData(callback, 2024, "", 1, true, false, ref data);
 
-            bal.SyncDeclarations(callback, data);
+            if (byMonth)
+                bal.SyncDeclarationsByMonth(callback, data);
+            else
+                bal.SyncDeclarations(callback, data);
 
-            Assert.Equal("CLOSEFORM", events.Last().StepCustom + events.Last().MssgError);
+            Assert.Equal(byMonth ? "REFRESHROW" : "CLOSEFORM", events.Last().StepCustom + events.Last().MssgError);
             DataTable semaforo = SqlHelper.ExecuteDatatable("SELECT MONTH(d.Fecha_Declaracion) AS Mes, s.NombreCorto, d.Excluir_Semaforo, d.Importe_Autorizado, " +
                 "(SELECT COUNT(*) FROM Requerimiento r WHERE r.IdDeclaracion = d.IdDeclaracion) AS Requerimientos FROM Declaracion d " +
                 "LEFT JOIN DeclaracionEstatus s ON s.IdDeclaracionEstatus = d.IdDeclaracionEstatus WHERE d.CompId = 'EMP1' ORDER BY d.IdDeclaracion", bal.ConnectionStringDalnolio);
@@ -102,6 +105,13 @@ namespace BuzonTributario.Tests
             data = null;
             bal.LoadData(callback, 2024, "Mayo", 1, false, false, ref data);
             Assert.Equal("Información sincronizada", data.Tables[0].Rows[0]["Estatus"]);
+
+            // A complementary declaration whose amount is still empty is updated on the next pass.
+            SqlHelper.ExecuteNonQuery("UPDATE Declaracion SET Importe_Presentacion = NULL WHERE CompId = 'EMP1' AND Excluir_Semaforo = 0 AND MONTH(Fecha_Declaracion) = 7", bal.ConnectionStringDalnolio);
+            data = null;
+            bal.LoadData(callback, 2024, "Julio", 1, true, false, ref data);
+            bal.SyncDeclarations(callback, data);
+            Assert.Equal("CLOSEFORM1000", events.Last().StepCustom + events.Last().MssgError + SqlHelper.ExecuteScalar("SELECT SUM(Importe_Presentacion) FROM Declaracion WHERE CompId = 'EMP1' AND MONTH(Fecha_Declaracion) = 7", bal.ConnectionStringDalnolio));
         }
     }
 }

@@ -244,15 +244,29 @@ namespace BuzonTributarioCore.BusinessLayer
                 string mensaje = string.Empty;
                 foreach (DataRow dr in dtTramites.Rows)
                 {
-                    // idDeclaracion stays 0 for every row here; nothing in this loop assigns it,
-                    // so each lookup and update below uses 0.
+                    // The procedure's declaration is the one SendDeclarations wrote for its parent
+                    // row, found as CreateOrUpdateDeclaration finds it. A procedure whose
+                    // declaration was skipped there has none, and is skipped too.
+                    DataRow drDeclaracion = dr.GetParentRow(dtTramites.ParentRelations[0]);
+                    if (drDeclaracion == null)
+                        continue;
+                    int periodoDeclaracion = SemaforoDevolucionDAL.getMonthNumber(Convert.ToString(drDeclaracion["Periodo"]));
+                    int ejercicio = Convert.ToInt32(Convert.ToString(drDeclaracion["Ejercicio"]));
+                    string idEmpresa = (string)drDeclaracion["IdEmpresa"];
+                    if (Convert.ToString(drDeclaracion["TipoDeclaracion"]) == "Normal")
+                    {
+                        DataTable dtNormal = SemaforoDevolucionDAL.GetDeclaracionNormal(ejercicio, periodoDeclaracion, idEmpresa);
+                        idDeclaracion = dtNormal != null && dtNormal.Rows.Count > 0 ? Convert.ToInt32(dtNormal.Rows[0]["IdDeclaracion"]) : 0;
+                    }
+                    else
+                        idDeclaracion = SemaforoDevolucionDAL.GetIdDeclaracionComplentaria(ejercicio, periodoDeclaracion, Convert.ToDateTime(drDeclaracion["FechaPresentacion"]).ToString("yyyy-MM-dd HH:mm:ss"), idEmpresa);
+                    if (idDeclaracion <= 0)
+                        continue;
+
                     DataTable dtSyncData = SemaforoDevolucionDAL.GetDeclaracion(idDeclaracion);
                     string estatusSync = Convert.ToString(dr["Estatus"]);
                     string noControl = Convert.ToString(dr["NumeroControl"]);
                     string fhaCambio = string.Empty;
-                    // Indexes Rows[0] before any row-count check, so an empty result throws and
-                    // aborts the whole table. The null and count checks further down come after
-                    // this access.
                     if (dtSyncData.Rows[0]["Importe_Autorizado"] == DBNull.Value || Convert.ToDecimal(dtSyncData.Rows[0]["Importe_Autorizado"]) == 0)
                     {
                         fhaCambio = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");

@@ -150,10 +150,10 @@ namespace BuzonTributarioCore.DataLayer
                     // gives VARCHAR(50).
                     return "VARCHAR(" + (columnSize == -1 ? "MAX" : columnSize > 8000 ? "MAX" : columnSize.ToString()) + ")";
                 case "System.Decimal":
-                    // Any positive scale maps to REAL. With scale 0, a precision above 10 gives
-                    // BIGINT and anything else gives INT.
+                    // Any positive scale maps to DECIMAL of that precision and scale. With scale 0,
+                    // a precision above 10 gives BIGINT and anything else gives INT.
                     if (numericScale > 0)
-                        return "REAL";
+                        return "DECIMAL(" + numericPrecision + "," + numericScale + ")";
                     else if (numericPrecision > 10)
                         return "BIGINT";
                     else
@@ -183,7 +183,7 @@ namespace BuzonTributarioCore.DataLayer
         public static string SQLGetType(DataColumn column)
         {
             // Passes precision 10 and scale 2, so a Decimal column always takes the scale > 0
-            // branch and becomes REAL.
+            // branch and becomes DECIMAL(10,2).
             return SQLGetType(column.DataType, column.MaxLength, 10, 2);
         }
         /// <summary>

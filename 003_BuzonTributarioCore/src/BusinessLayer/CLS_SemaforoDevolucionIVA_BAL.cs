@@ -304,6 +304,25 @@ namespace BuzonTributarioCore.BusinessLayer
 
                 foreach (DataRow drTramite in dtTramites.Rows)
                 {
+                    // The procedure's declaration is the one SendDeclarations wrote for its parent
+                    // row, found as CreateOrUpdateDeclaration finds it. A procedure whose
+                    // declaration was skipped there has none, and is skipped too.
+                    DataRow drDeclaracion = drTramite.GetParentRow(dtTramites.ParentRelations[0]);
+                    if (drDeclaracion == null)
+                        continue;
+                    int Month = SemaforoDevolucionDAL.getMonthNumber(Convert.ToString(drDeclaracion["Periodo"]));
+                    int Year = Convert.ToInt32(Convert.ToString(drDeclaracion["Ejercicio"]));
+                    string IdEmpresa = (string)drDeclaracion["IdEmpresa"];
+                    if (Convert.ToString(drDeclaracion["TipoDeclaracion"]) == "Normal")
+                    {
+                        DataTable dtNormal = SemaforoDevolucionDAL.GetDeclaracionNormal(Year, Month, IdEmpresa);
+                        idDeclaracion = dtNormal != null && dtNormal.Rows.Count > 0 ? Convert.ToInt32(dtNormal.Rows[0]["IdDeclaracion"]) : 0;
+                    }
+                    else
+                        idDeclaracion = SemaforoDevolucionDAL.GetIdDeclaracionComplentaria(Year, Month, Convert.ToDateTime(drDeclaracion["FechaPresentacion"]).ToString("yyyy-MM-dd HH:mm:ss"), IdEmpresa);
+                    if (idDeclaracion <= 0)
+                        continue;
+
                     DataTable dtDraftDeclarations = SemaforoDevolucionDAL.GetDeclaracion(idDeclaracion);
                     string estatusTramite = Convert.ToString(drTramite["Estatus"]);
                     string No_Documento = Convert.ToString(drTramite["NumeroControl"]);

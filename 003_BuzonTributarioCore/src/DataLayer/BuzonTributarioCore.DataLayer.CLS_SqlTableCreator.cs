@@ -152,7 +152,7 @@ namespace BuzonTributarioCore.DataLayer
                     return "VARCHAR(" + (columnSize == -1 ? "MAX" : columnSize > 8000 ? "MAX" : columnSize.ToString()) + ")";
                 case "System.Decimal":
                     if (numericScale > 0)
-                        return "REAL";
+                        return "DECIMAL(" + numericPrecision + "," + numericScale + ")";
                     else if (numericPrecision > 10)
                         return "BIGINT";
                     else
@@ -181,7 +181,7 @@ namespace BuzonTributarioCore.DataLayer
         public static string SQLGetType(DataColumn column)
         {
             // Precision and scale are fixed at 10 and 2, so every Decimal column takes the scale >
-            // 0 branch and becomes REAL.
+            // 0 branch and becomes DECIMAL(10,2).
             return SQLGetType(column.DataType, column.MaxLength, 10, 2);
         }
 

@@ -1130,7 +1130,7 @@ namespace BuzonTributarioCore.DataLayer
                     {
                         _existDeclaration = true;
 
-                        if (dataDeclaracionComplentaria != null && dataDeclaracionComplentaria.Rows.Count > 0)
+                        if (dataDeclaracionComplentaria != null && dataDeclaracionComplentaria.Rows.Count > 0 && dataDeclaracionComplentaria.Rows[0]["Importe_Presentacion"] != DBNull.Value)
                         {
                             _statusZero = Convert.ToDecimal(dataDeclaracionComplentaria.Rows[0]["Importe_Presentacion"]) > 0;
                         }
